@@ -1,0 +1,76 @@
+using System;
+using System.Windows.Forms;
+using Core.Graphics;
+using Daldevel.RemoteDesktopManager.Business;
+
+namespace BatchActions
+{
+    /// <summary>
+    /// The services that the program hosts for its parts. Each holds the program's own
+    /// implementation until something sets another one.
+    /// </summary>
+    public static class HostServices
+    {
+        public static IDialogService DialogService { get; set; } = new DialogService();
+    }
+
+    /// <summary>
+    /// The program's dialogs, and the calls that tell its main window to update.
+    /// </summary>
+    public interface IDialogService
+    {
+        bool Caution(string message, bool showCancel);
+
+        void Invokable(Action action);
+
+        DialogResult Question(IWin32Window owner, string message, string yesText, string noText, string caption);
+
+        DialogResult Question(string message);
+
+        void RefreshContent(bool reloadImages);
+
+        DialogResult Show(string message, bool showCancel);
+
+        void ShowError(string message, bool showDetails = false);
+
+        string ShowInputDialog(string title, string label, string defaultValue);
+
+        bool ShowMessage(string message, bool showCancel);
+
+        void ShowMessageBox(string message, bool showCancel);
+
+        void ShowMessageBoxOutOfSync(string message, bool showCancel);
+
+        bool ShowMessageBoxOutOfSyncConfirm(string message);
+
+        DialogResult ShowMessageBoxOutOfSyncOkCancel(string message);
+
+        PasswordDialogResult ShowPasswordDialog(string userName, string password, string title, IImage image);
+
+        StatusUpdateResult ShowStatusUpdateMessageBox(Connection connection, string statusName);
+
+        void ShowWaitProgress(string message, Action action, Action completed);
+
+        void ShowWarning(string message);
+
+        bool ShowYesNo(string message, bool showCancel, MessageBoxIcon icon);
+
+        void UpdateMenuUIFromConnectionSelection();
+    }
+
+    public class PasswordDialogResult
+    {
+        public bool Cancel { get; set; }
+
+        public string Password { get; set; }
+
+        public string UserName { get; set; }
+    }
+
+    public class StatusUpdateResult
+    {
+        public bool Canceled { get; set; }
+
+        public string Message { get; set; }
+    }
+}
