@@ -12,6 +12,41 @@ namespace BatchActions
     public static class HostServices
     {
         public static IDialogService DialogService { get; set; } = new DialogService();
+
+        public static IErrorPresenter ErrorPresenter { get; set; } = new ErrorPresenter();
+
+        public static IInstallLocator InstallLocator { get; set; } = Daldevel.Utils.ApplicationOptions.Load<InstallLocator>();
+
+        public static IPathHelper PathHelper { get; set; } = new PathHelper();
+
+        public static IProgressPresenter ProgressPresenter { get; set; } = new ProgressPresenter();
+    }
+
+    public interface IErrorPresenter
+    {
+        void LogError(Exception exception);
+
+        void ShowDetailed(Exception exception);
+    }
+
+    public interface IInstallLocator
+    {
+        /// <summary>
+        /// The folder that holds the application's executable; empty when it is not known.
+        /// </summary>
+        string GetFilePath(string applicationName);
+    }
+
+    public interface IPathHelper
+    {
+        string ExpandLeadingToAbsolutePath(string path);
+
+        string GetPath(string path);
+    }
+
+    public interface IProgressPresenter
+    {
+        void Wait(string title, string message, IImage image);
     }
 
     /// <summary>

@@ -1,0 +1,89 @@
+using System;
+using System.Collections.Generic;
+using System.IO;
+using System.Linq;
+using System.Xml.Serialization;
+using Core.Graphics;
+using Daldevel.RemoteDesktopManager.Business;
+
+namespace BatchActions
+{
+    /// <summary>
+    /// Logs errors, and shows one in full through the dialog service.
+    /// </summary>
+    public class ErrorPresenter : IErrorPresenter
+    {
+        public void LogError(Exception exception)
+        {
+            ErrorLogger.LogError(exception, false);
+        }
+
+        public void ShowDetailed(Exception exception)
+        {
+            ErrorLogger.LogError(exception, false);
+            HostServices.DialogService.ShowError(exception.ToString(), true);
+        }
+    }
+
+    /// <summary>
+    /// Finds applications through the application paths of the settings file:
+    /// &lt;ApplicationPaths&gt;&lt;Application Name="…" Path="folder" /&gt;&lt;/ApplicationPaths&gt;.
+    /// </summary>
+    public class InstallLocator : IInstallLocator
+    {
+        [XmlArrayItem("Application")]
+        public List<ApplicationPath> ApplicationPaths { get; set; } = new List<ApplicationPath>();
+
+        public string GetFilePath(string applicationName)
+        {
+            return this.ApplicationPaths.FirstOrDefault(a => a.Name == applicationName)?.Path ?? string.Empty;
+        }
+
+        public class ApplicationPath
+        {
+            [XmlAttribute]
+            public string Name { get; set; }
+
+            [XmlAttribute]
+            public string Path { get; set; }
+        }
+    }
+
+    public class PathHelper : IPathHelper
+    {
+        /// <summary>
+        /// Turns a leading "~" into the user's home folder and a relative path into an absolute one.
+        /// </summary>
+        public string ExpandLeadingToAbsolutePath(string path)
+        {
+            if (path == "~" || path.StartsWith("~/"))
+            {
+                path = Environment.GetFolderPath(Environment.SpecialFolder.Personal) + path.Substring(1);
+            }
+
+            return Path.GetFullPath(path);
+        }
+
+        /// <summary>
+        /// Expands the environment variables of a path, then its leading part.
+        /// </summary>
+        public string GetPath(string path)
+        {
+            return this.ExpandLeadingToAbsolutePath(Environment.ExpandEnvironmentVariables(path));
+        }
+    }
+
+    /// <summary>
+    /// Tells the main window, which shows it, that a long operation is running, and logs it.
+    /// </summary>
+    public class ProgressPresenter : IProgressPresenter
+    {
+        public event Action<string, string, IImage> WaitRequested;
+
+        public void Wait(string title, string message, IImage image)
+        {
+            ErrorLogger.Log(title + ": " + message, DebugLevel.Info, false);
+            this.WaitRequested?.Invoke(title, message, image);
+        }
+    }
+}

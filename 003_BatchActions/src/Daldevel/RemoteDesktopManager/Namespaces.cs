@@ -1,0 +1,12 @@
+// Namespaces that the add-ons import and that hold nothing of this part.
+namespace Daldevel.RemoteDesktopManager.Sessions
+{
+}
+
+namespace Daldevel.RemoteDesktopManager.Configuration
+{
+}
+
+namespace Daldevel.RemoteDesktopManager.DataSources
+{
+}
