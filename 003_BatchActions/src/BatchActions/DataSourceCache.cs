@@ -52,7 +52,7 @@ namespace BatchActions
         /// </summary>
         /// <param name="connection">The connection to resolve</param>
         /// <returns>The resolved connection, or the given connection when no resolver exists</returns>
-        private static Connection ResolveConnection(Connection connection)
+        internal static Connection ResolveConnection(Connection connection)
         {
             // The type and subtype pair selects the resolver. Types without one pass through
             // unchanged.
@@ -131,6 +131,8 @@ namespace BatchActions
 
                 try
                 {
+                    CurrentDataSource = dataSource;
+
                     // Decided before anything is cleared. A changed data source drops session
                     // state, per-data-source settings and, further down, every cached connection.
                     dataSourceChanged = !IsCachedDataSource(dataSource);

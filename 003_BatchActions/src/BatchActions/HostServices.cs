@@ -20,6 +20,36 @@ namespace BatchActions
         public static IPathHelper PathHelper { get; set; } = new PathHelper();
 
         public static IProgressPresenter ProgressPresenter { get; set; } = new ProgressPresenter();
+
+        public static ILicense License { get; set; } = new License();
+
+        public static IMasterKeyDialog MasterKeyDialog { get; set; } = new MasterKeyDialog();
+
+        public static IPasswordService PasswordService { get; set; } = new PasswordService();
+
+        public static ITracer Tracer { get; set; } = new Tracer();
+    }
+
+    public interface ILicense
+    {
+        bool IsBeta { get; }
+
+        bool IsUpgradeCodeValid();
+    }
+
+    public interface IMasterKeyDialog
+    {
+        bool PromptMasterKey();
+    }
+
+    public interface IPasswordService
+    {
+        void OpenPasswordWindow(string title);
+    }
+
+    public interface ITracer
+    {
+        void Log(string message, ProfilerLevel level);
     }
 
     public interface IErrorPresenter

@@ -86,4 +86,60 @@ namespace BatchActions
             this.WaitRequested?.Invoke(title, message, image);
         }
     }
+
+    /// <summary>
+    /// The licence state the program holds: no upgrade code has been registered, and this build
+    /// is a release.
+    /// </summary>
+    public class License : ILicense
+    {
+        public bool IsBeta => false;
+
+        public bool IsUpgradeCodeValid()
+        {
+            return false;
+        }
+    }
+
+    /// <summary>
+    /// Asks for the master key of the current SQLite data source.
+    /// </summary>
+    public class MasterKeyDialog : IMasterKeyDialog
+    {
+        public bool PromptMasterKey()
+        {
+            string key = HostServices.DialogService.ShowInputDialog(DataSourceCache.CurrentDataSource.Name, null, null);
+            if (string.IsNullOrEmpty(key) || !(DataSourceCache.CurrentDataSource is SQLiteDataSource dataSource))
+            {
+                return false;
+            }
+
+            dataSource.MasterKeyDecrypted = key;
+            return true;
+        }
+    }
+
+    /// <summary>
+    /// Asks for the user's credentials and keeps them for the data source's login.
+    /// </summary>
+    public class PasswordService : IPasswordService
+    {
+        public void OpenPasswordWindow(string title)
+        {
+            PasswordDialogResult result = HostServices.DialogService.ShowPasswordDialog(SecuritySettings.UserInformation.Username, null, title, null);
+            if (!result.Cancel)
+            {
+                SecuritySettings.UserInformation.Username = result.UserName;
+                SecuritySettings.UserInformation.Password = result.Password;
+            }
+        }
+    }
+
+    public class Tracer : ITracer
+    {
+        public void Log(string message, ProfilerLevel level)
+        {
+            ErrorLogger.Log(message, level == ProfilerLevel.Normal ? DebugLevel.Info : DebugLevel.Verbose, false);
+        }
+    }
 }
