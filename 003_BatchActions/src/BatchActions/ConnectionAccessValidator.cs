@@ -153,10 +153,10 @@ namespace BatchActions
             if (!CanOpenConnectionStatus(connection))
                 return false;
 
-            // Shortcut: an expired entry with no other blocking status opens without any prompt.
-            // This runs before the expiry test below, so EnableConnectionAfterExpiration is not
-            // consulted on this path.
-            if (!ConnectionRules.IsDisabled(connection)
+            // Shortcut: an expired entry with no other blocking status opens without any prompt
+            // when the system settings allow entries to open after they expire.
+            if (ConnectionTypeSettings.SystemSettings.EnableConnectionAfterExpiration
+                && !ConnectionRules.IsDisabled(connection)
                 && !ConnectionRules.IsLocked(connection, SecuritySettings.LoggedUserName, SecuritySettings.IsAdministrator)
                 && !ConnectionRules.AllowsOpenWithConfirmation(connection)
                 && ConnectionRules.IsExpired(connection)

@@ -28,6 +28,13 @@ namespace BatchActions
         public static IPasswordService PasswordService { get; set; } = new PasswordService();
 
         public static ITracer Tracer { get; set; } = new Tracer();
+
+        public static IConnectionTerminalVariable ConnectionTerminalVariable { get; set; } = new ConnectionTerminalVariable();
+    }
+
+    public interface IConnectionTerminalVariable
+    {
+        void Show(Connection connection);
     }
 
     public interface ILicense

@@ -142,4 +142,15 @@ namespace BatchActions
             ErrorLogger.Log(message, level == ProfilerLevel.Normal ? DebugLevel.Info : DebugLevel.Verbose, false);
         }
     }
+
+    /// <summary>
+    /// Asks for the value of each variable ($NAME$) of an entry's host and puts it in.
+    /// </summary>
+    public class ConnectionTerminalVariable : IConnectionTerminalVariable
+    {
+        public void Show(Connection connection)
+        {
+            connection.Host = CheckOutRules.TerminalVariables.Replace(connection.Host, m => HostServices.DialogService.ShowInputDialog(connection.Name, m.Groups[1].Value, null) ?? m.Value);
+        }
+    }
 }

@@ -10,3 +10,7 @@ namespace Daldevel.RemoteDesktopManager.Configuration
 namespace Daldevel.RemoteDesktopManager.DataSources
 {
 }
+
+namespace Daldevel.RemoteDesktopManager.Business.Results
+{
+}

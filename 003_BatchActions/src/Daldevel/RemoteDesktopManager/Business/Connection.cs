@@ -32,11 +32,18 @@ namespace Daldevel.RemoteDesktopManager.Business
     {
         private readonly Stopwatch stopWatch = Stopwatch.StartNew();
 
+        public CheckOutMode CheckOutMode { get; set; }
+
         public string ConnectionSubType { get; set; }
 
         public ConnectionType ConnectionType { get; set; }
 
         public DateTime CreationDate { get; set; } = DateTime.UtcNow;
+
+        /// <summary>
+        /// The credential entry whose credentials the entry uses; empty for none.
+        /// </summary>
+        public Guid CredentialConnectionID { get; set; }
 
         public string Description { get; set; }
 
@@ -59,6 +66,12 @@ namespace Daldevel.RemoteDesktopManager.Business
         public string Name { get; set; }
 
         public string RepositoryID { get; set; }
+
+        public ConnectionSecurity Security { get; set; } = new ConnectionSecurity();
+
+        public string Status { get; set; }
+
+        public string StatusLockedBy { get; set; }
 
         public string StatusMessage { get; set; }
 

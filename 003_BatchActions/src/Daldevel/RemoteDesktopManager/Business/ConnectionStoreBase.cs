@@ -81,6 +81,7 @@ namespace Daldevel.RemoteDesktopManager.Business
 
         protected ConnectionStoreBase()
         {
+            this.State = new DataSourceState(this);
             this.RegisterColumns();
             this.RegisterDefaultItems();
         }
@@ -103,6 +104,11 @@ namespace Daldevel.RemoteDesktopManager.Business
         public IReadOnlyList<RegisteredItem> Columns => this.columns;
 
         public virtual string ConnectionString { get; set; } = string.Empty;
+
+        /// <summary>
+        /// The time of the data source's clock: this machine's for a local data source.
+        /// </summary>
+        public virtual DateTime CurrentUtcTime => DateTime.UtcNow;
 
         public IReadOnlyList<RegisteredItem> DefaultItems => this.defaultItems;
 
@@ -144,6 +150,8 @@ namespace Daldevel.RemoteDesktopManager.Business
         public DataSourceSecurity Security { get; } = new DataSourceSecurity();
 
         public string SecurityProviderSettings { get; set; } = string.Empty;
+
+        public DataSourceState State { get; }
 
         public bool SupportIntelligentCaching { get; set; }
 

@@ -22,6 +22,8 @@ namespace Daldevel.RemoteDesktopManager.Business
         /// </summary>
         public static readonly string SessionPlaceholder = "{SESSION}";
 
+        public static SystemSettings SystemSettings { get; } = new SystemSettings();
+
         public static ConnectionStoreBase CurrentDataSource => DataSourceCache.CurrentDataSource;
 
         /// <summary>
@@ -96,6 +98,14 @@ namespace Daldevel.RemoteDesktopManager.Business
         public static UserInformationSettings UserInformation { get; } = new UserInformationSettings();
 
         public static string Username => LoggedUserName;
+
+        /// <summary>
+        /// Administrators may change any status; others those of entries that no one else locked.
+        /// </summary>
+        public static bool CanChangeStatus(Connection connection)
+        {
+            return IsAdministrator || string.IsNullOrEmpty(connection.StatusLockedBy) || connection.StatusLockedBy == LoggedUserName;
+        }
 
         /// <summary>
         /// Forgets the user entity, so the next use reads it again.
