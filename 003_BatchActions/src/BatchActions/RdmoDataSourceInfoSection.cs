@@ -35,7 +35,7 @@ namespace BatchActions
                     ret = String.Format("[{0:0}%]", ((decimal)size / (decimal)maxsize) * 100);
 
                 // With Both, the percentage and size parts are joined by " - ", so 512 of 1024
-                // reads as "[50%] - [" plus both sizes plus "]".
+                // reads as "[50%] - [512 Kbytes/1 Mbytes]".
                 if (displayType == DataSourceInfoUnitDisplayType.Both)
                     ret += " - ";
             }
@@ -45,9 +45,6 @@ namespace BatchActions
                 // A size of zero or less is written as "0 Kbytes" and is not passed to the
                 // formatter; the limit is always passed as it stands.
                 ret += String.Format("[{0}/{1}]", (size <= 0 ? "0 Kbytes" : StringUtils.FormatKiloByteToString(size)), StringUtils.FormatKiloByteToString(maxsize));
-
-                if (displayType == DataSourceInfoUnitDisplayType.Both)
-                    ret += "]";
             }
             else if (displayType == DataSourceInfoUnitDisplayType.Value)
             {

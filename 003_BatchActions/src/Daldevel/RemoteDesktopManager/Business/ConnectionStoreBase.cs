@@ -9,7 +9,14 @@ namespace Daldevel.RemoteDesktopManager.Business
         SQLite,
         SQLServer,
         DaldevelServer,
-        DaldevelOnline
+        SelfHostedServer
+    }
+
+    public enum SessionCachingType
+    {
+        None,
+        Full,
+        Intelligent
     }
 
     public enum OfflineMode
@@ -97,7 +104,7 @@ namespace Daldevel.RemoteDesktopManager.Business
         /// </summary>
         public byte[] CacheSignature { get; protected set; }
 
-        public string CacheMode => this.CachingEnabled ? (this.SupportIntelligentCaching ? "Intelligent" : "Full") : "None";
+        public string CacheMode => this.SessionCaching.ToString();
 
         public bool CachingEnabled { get; set; }
 
@@ -145,11 +152,18 @@ namespace Daldevel.RemoteDesktopManager.Business
         /// </summary>
         public int RefreshDepth { get; private set; }
 
+        /// <summary>
+        /// The current repository; null for the default one.
+        /// </summary>
+        public Entities.RepositoryEntity Repository => this.Security.GetRepositoryEntityById(this.RepositoryId);
+
         public string RepositoryId { get; set; } = string.Empty;
 
         public DataSourceSecurity Security { get; } = new DataSourceSecurity();
 
         public string SecurityProviderSettings { get; set; } = string.Empty;
+
+        public SessionCachingType SessionCaching => !this.CachingEnabled ? SessionCachingType.None : this.SupportIntelligentCaching ? SessionCachingType.Intelligent : SessionCachingType.Full;
 
         public DataSourceState State { get; }
 

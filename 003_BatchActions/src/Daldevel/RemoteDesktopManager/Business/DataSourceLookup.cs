@@ -62,6 +62,14 @@ namespace Daldevel.RemoteDesktopManager.Business
             }
         }
 
+        /// <summary>
+        /// The root group of the current data source's entries: the group entry without a name.
+        /// </summary>
+        public static Connection GetRootGroup(ConnectionStoreBase dataSource)
+        {
+            return ConnectionQuery.GetConnectionEntryWithParents(new Connection(), false, true).FirstOrDefault();
+        }
+
         public static string GetOfflineFilePath(ConnectionStoreBase dataSource)
         {
             return Path.Combine(ApplicationOptions.DataFolder, "Offline", dataSource.ID + ".xml");

@@ -1,3 +1,6 @@
+using Daldevel.RemoteDesktopManager.Business.Entities;
+using RemoteDataSourceClients;
+
 namespace Daldevel.RemoteDesktopManager.Business.DataSources
 {
     public enum RDMOSubscriptionType
@@ -9,12 +12,39 @@ namespace Daldevel.RemoteDesktopManager.Business.DataSources
     }
 
     /// <summary>
-    /// An online data source, kept by the maker's online service.
+    /// An online data source, kept by the maker's online service, reached through its Server
+    /// address.
     /// </summary>
     public class RDMOConnectionDataSource : ConnectionStoreBase
     {
-        public override DataSourceType DataSourceType => DataSourceType.DaldevelOnline;
+        public DataSourceServiceClient<DataSourceInfoEntity, RDMODataSourceDetailInfo> Client => new DataSourceServiceClient<DataSourceInfoEntity, RDMODataSourceDetailInfo>(this.Server);
+
+        public override DataSourceType DataSourceType => DataSourceType.DaldevelServer;
+
+        public string Server { get; set; }
 
         public RDMOSubscriptionType SubscriptionType { get; set; }
+    }
+
+    /// <summary>
+    /// A data source on a server of the user's own, reached through its Server address.
+    /// </summary>
+    public class RDMSConnectionDataSource : ConnectionStoreBase
+    {
+        public DataSourceServiceClient<DataSourceInfoEntity, RDMODataSourceDetailInfo> Client => new DataSourceServiceClient<DataSourceInfoEntity, RDMODataSourceDetailInfo>(this.Server);
+
+        public override DataSourceType DataSourceType => DataSourceType.SelfHostedServer;
+
+        /// <summary>
+        /// The id of the server's database.
+        /// </summary>
+        public string DBID { get; set; } = string.Empty;
+
+        /// <summary>
+        /// What the server told of the login; null when it told nothing.
+        /// </summary>
+        public LoginInformation LoginInfo => this.Client.Read<LoginInformation>("LoginInfo");
+
+        public string Server { get; set; }
     }
 }
