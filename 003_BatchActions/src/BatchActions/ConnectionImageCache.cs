@@ -502,8 +502,8 @@ namespace BatchActions
         /// <summary>
         /// Returns a position in the small/large lists, or -1 for a null connection. A custom image
         /// is tried first unless custom images are disabled. It is accepted unless the lookup
-        /// returned AddOnMissingIndex. Otherwise the position comes from the connection's type and
-        /// subtype.
+        /// returned one of the two add-on-missing positions. Otherwise the position comes from the
+        /// connection's type and subtype.
         /// </summary>
         public static int ComputeImageIndex(Connection connection, bool isNeedToCreateTransParency = false)
         {
@@ -518,7 +518,7 @@ namespace BatchActions
                     // registered without one.
                     var index = GetIndexForKey(connection.ImageMD5, !connection.HasImage && isNeedToCreateTransParency);
 
-                    if (index != AddOnMissingIndex)
+                    if (index != AddOnMissingIndex && index != AddOnMissingTransformedIndex)
                         return index;
                 }
             }
@@ -1120,7 +1120,7 @@ namespace BatchActions
             // for example index n for the plain icon and n+1 for the faded one.
             if (isAddTransparancy)
             {
-                key += StringTable.GetString(924518);
+                key += StringTable.GetString(924197);
                 if (!_imageIndex.ContainsKey(key))
                 {
                     var Icon1 = smallIcon.Copy();
@@ -1153,7 +1153,7 @@ namespace BatchActions
 
             if (isAddTransparancy)
             {
-                key += StringTable.GetString(924518);
+                key += StringTable.GetString(924197);
                 if (!_imageIndex.ContainsKey(key))
                 {
                     var Icon1 = smallIcon.Copy();
@@ -1253,12 +1253,12 @@ namespace BatchActions
             if (!ShellSmallImageList.Images.ContainsKey(key))
             {
                 var smallIcon = GetShellFileIcon(extension, true, true);
-                smallIcon.ImageName = key;
                 var largeIcon = GetShellFileIcon(extension, false, true);
-                largeIcon.ImageName = key;
 
                 if (smallIcon != null && largeIcon != null)
                 {
+                    smallIcon.ImageName = key;
+                    largeIcon.ImageName = key;
                     ShellSmallImageList.Images.Add(smallIcon, null);
                     ShellLargeImageList.Images.Add(largeIcon, null);
                 }

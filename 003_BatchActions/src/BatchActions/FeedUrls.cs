@@ -1,3 +1,4 @@
+using Core.Graphics;
 using Daldevel.Utils;
 
 namespace BatchActions
@@ -8,8 +9,23 @@ namespace BatchActions
     /// </summary>
     public class FeedUrls
     {
+        public static DefaultImages Default { get; } = new DefaultImages();
+
         public static FeedUrls Instance { get; } = ApplicationOptions.Load<FeedUrls>();
 
         public string Language { get; set; } = "en";
+    }
+
+    /// <summary>
+    /// The images shown for an entry whose own image cannot be had; blank placeholders, as the
+    /// art is not part of these sources.
+    /// </summary>
+    public class DefaultImages
+    {
+        public IImage CustomImageFallback { get; } = DImage.Blank(16, 16);
+
+        public IImage PlaceholderImage { get; } = DImage.Blank(16, 16);
+
+        public IImage UnknownImage { get; } = DImage.Blank(16, 16);
     }
 }

@@ -30,6 +30,17 @@ namespace BatchActions
         public static ITracer Tracer { get; set; } = new Tracer();
 
         public static IConnectionTerminalVariable ConnectionTerminalVariable { get; set; } = new ConnectionTerminalVariable();
+
+        public static IImageService ImageService { get; set; } = new ImageService();
+
+        public static ImageRegistry<VPNApplication, VpnApplicationEntry> VpnApplications => VpnImageRegistry.Registry;
+    }
+
+    public interface IImageService
+    {
+        IImage FromStream(System.IO.Stream stream);
+
+        IImage Resize(IImage image, int width, int height);
     }
 
     public interface IConnectionTerminalVariable

@@ -153,4 +153,11 @@ namespace BatchActions
             connection.Host = CheckOutRules.TerminalVariables.Replace(connection.Host, m => HostServices.DialogService.ShowInputDialog(connection.Name, m.Groups[1].Value, null) ?? m.Value);
         }
     }
+
+    public class ImageService : IImageService
+    {
+        public IImage FromStream(Stream stream) => StreamImageReader.FromStream(stream);
+
+        public IImage Resize(IImage image, int width, int height) => PlatformImageFactory.Resize(image, width, height);
+    }
 }

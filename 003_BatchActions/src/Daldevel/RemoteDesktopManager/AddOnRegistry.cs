@@ -17,6 +17,8 @@ namespace Daldevel.RemoteDesktopManager
                 .Select(t => new AddOnInformation((AddOnBase)Activator.CreateInstance(t)))
                 .ToDictionary(i => i.AddOn.AddOnID));
 
+        public static IEnumerable<AddOnBase> AddOns => addOns.Value.Values.Select(i => i.AddOn);
+
         /// <summary>
         /// Null for an id that no add-on has.
         /// </summary>

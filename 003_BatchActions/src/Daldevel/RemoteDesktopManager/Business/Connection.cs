@@ -1,5 +1,8 @@
 using System;
+using System.Collections.Generic;
 using System.Diagnostics;
+using System.Security.Cryptography;
+using System.Text;
 using System.Xml.Serialization;
 
 namespace Daldevel.RemoteDesktopManager.Business
@@ -34,6 +37,11 @@ namespace Daldevel.RemoteDesktopManager.Business
 
         public CheckOutMode CheckOutMode { get; set; }
 
+        /// <summary>
+        /// The entries nested in this one.
+        /// </summary>
+        public List<Connection> Children { get; set; } = new List<Connection>();
+
         public string ConnectionSubType { get; set; }
 
         public ConnectionType ConnectionType { get; set; }
@@ -45,15 +53,53 @@ namespace Daldevel.RemoteDesktopManager.Business
         /// </summary>
         public Guid CredentialConnectionID { get; set; }
 
+        public CredentialSettings Credentials { get; set; } = new CredentialSettings();
+
+        public DataEntryConnection DataEntry { get; set; } = new DataEntryConnection();
+
         public string Description { get; set; }
 
+        public DocumentSettings Document { get; set; } = new DocumentSettings();
+
         public string Group { get; set; }
+
+        public GroupSettings GroupDetails { get; set; } = new GroupSettings();
+
+        [XmlIgnore]
+        public bool HasImage => this.Image != null && this.Image.Length > 0;
 
         public string Host { get; set; }
 
         public int HostPort { get; set; }
 
         public Guid ID { get; set; } = Guid.NewGuid();
+
+        /// <summary>
+        /// The entry's own image, embedded as the bytes of an image file.
+        /// </summary>
+        public byte[] Image { get; set; }
+
+        /// <summary>
+        /// The key of the entry's custom image: a hash of its embedded image, else of its image
+        /// name; null without either.
+        /// </summary>
+        [XmlIgnore]
+        public string ImageMD5
+        {
+            get
+            {
+                byte[] source = this.HasImage ? this.Image : this.ImageName == null ? null : Encoding.UTF8.GetBytes(this.ImageName);
+                using (var md5 = MD5.Create())
+                {
+                    return source == null ? null : BitConverter.ToString(md5.ComputeHash(source)).Replace("-", string.Empty);
+                }
+            }
+        }
+
+        /// <summary>
+        /// The name of one of the program's images, used as the entry's image.
+        /// </summary>
+        public string ImageName { get; set; }
 
         public bool IsDefault { get; set; }
 
@@ -81,7 +127,13 @@ namespace Daldevel.RemoteDesktopManager.Business
         [XmlIgnore]
         public TimeSpan StopWatchElapsed => this.stopWatch.Elapsed;
 
+        public SyncSettings Sync { get; set; } = new SyncSettings();
+
         public TerminalConnection Terminal { get; set; }
+
+        public ToolSettings Tools { get; set; } = new ToolSettings();
+
+        public VpnSettings VPN { get; set; } = new VpnSettings();
 
         public void StopWatchReset()
         {
@@ -91,7 +143,70 @@ namespace Daldevel.RemoteDesktopManager.Business
 
     public class ConnectionMetaInformation
     {
+        public string ConnectionSubType { get; set; }
+
+        public ContactConnectionType ContactType { get; set; }
+
         public string Keywords { get; set; } = string.Empty;
+    }
+
+    public class CredentialSettings
+    {
+        public string ConnectionSubType { get; set; }
+
+        public CredentialResolverConnectionType CredentialType { get; set; }
+    }
+
+    /// <summary>
+    /// The kinds of data that a data entry holds.
+    /// </summary>
+    public class DataEntryConnection
+    {
+        public List<DataEntryTypeItem> ConnectionTypes { get; set; } = new List<DataEntryTypeItem>();
+    }
+
+    public class DataEntryTypeItem
+    {
+        public DataEntryConnectionType DataEntryConnectionType { get; set; }
+
+        public string SubConnectionType { get; set; }
+    }
+
+    public class DocumentSettings
+    {
+        public string ConnectionSubType { get; set; }
+
+        public DocumentConnectionType DocumentType { get; set; }
+    }
+
+    public class GroupSettings
+    {
+        public string ConnectionSubType { get; set; }
+
+        public GroupConnectionType GroupType { get; set; }
+    }
+
+    public class SyncSettings
+    {
+        public string ConnectionSubType { get; set; }
+
+        public SyncConnectionType SyncType { get; set; }
+    }
+
+    public class ToolSettings
+    {
+        public ApplicationToolConnectionType ApplicationToolConnectionType { get; set; }
+
+        public string ConnectionSubType { get; set; }
+
+        public SessionToolConnectionType ConnectionType { get; set; }
+    }
+
+    public class VpnSettings
+    {
+        public VPNApplication Application { get; set; }
+
+        public string ApplicationSubType { get; set; }
     }
 
     /// <summary>

@@ -32,11 +32,12 @@ namespace Daldevel.RemoteDesktopManager.Business
     }
 
     /// <summary>
-    /// What the program knows of one entry type.
+    /// What the program knows of one entry type: its images, and how an entry of it resolves.
     /// </summary>
-    public class ConnectionResolver
+    public class ConnectionResolver : ImageProvider
     {
-        public ConnectionResolver(ConnectionType connectionType)
+        public ConnectionResolver(ConnectionType connectionType, Core.Graphics.IImage smallImage, Core.Graphics.IImage largeImage)
+            : base(smallImage, largeImage)
         {
             this.ConnectionType = connectionType;
         }
