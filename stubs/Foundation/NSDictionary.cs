@@ -30,7 +30,7 @@ namespace Foundation
 
         public object ValueForKey(NSString key)
         {
-            return this.values.TryGetValue(key.ToString(), out NSObject value) ? value.ToObject() : null;
+            return this.values.TryGetValue(key.ToString(), out Claunia.PropertyList.NSObject value) ? value.ToObject() : null;
         }
     }
 

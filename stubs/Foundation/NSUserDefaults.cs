@@ -53,7 +53,7 @@ namespace Foundation
             lock (syncRoot)
             {
                 Claunia.PropertyList.NSDictionary values = this.Read();
-                return values.TryGetValue(key, out NSObject value) && value is Claunia.PropertyList.NSString text ? text.Content : null;
+                return values.TryGetValue(key, out Claunia.PropertyList.NSObject value) && value is Claunia.PropertyList.NSString text ? text.Content : null;
             }
         }
 

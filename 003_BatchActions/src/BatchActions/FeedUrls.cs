@@ -11,5 +11,25 @@ namespace BatchActions
         public static FeedUrls Instance { get; } = ApplicationOptions.Load<FeedUrls>();
 
         public string Language { get; set; } = "en";
+
+        /// <summary>
+        /// The update feed (a Sparkle appcast) of releases; empty until the settings name one.
+        /// </summary>
+        public string RexexUrl { get; set; } = string.Empty;
+
+        /// <summary>
+        /// The update feed that also carries prereleases; empty until the settings name one.
+        /// </summary>
+        public string SparkleUrl { get; set; } = string.Empty;
+
+        /// <summary>
+        /// The update feeds of the Mac program.
+        /// </summary>
+        public static class Mac
+        {
+            public static string REXEX_URL => Instance.RexexUrl;
+
+            public static string SPARKLE_URL => Instance.SparkleUrl;
+        }
     }
 }

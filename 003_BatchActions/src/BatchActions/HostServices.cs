@@ -11,6 +11,8 @@ namespace BatchActions
     /// </summary>
     public static class HostServices
     {
+        public static IAppInfo AppInfo { get; set; } = new AppInfo();
+
         public static IDialogService DialogService { get; set; } = new DialogService();
 
         public static IErrorPresenter ErrorPresenter { get; set; } = new ErrorPresenter();
@@ -23,6 +25,8 @@ namespace BatchActions
 
         public static ILicense License { get; set; } = new License();
 
+        public static IOptions Options { get; set; } = Daldevel.Utils.ApplicationOptions.Load<Options>();
+
         public static IMasterKeyDialog MasterKeyDialog { get; set; } = new MasterKeyDialog();
 
         public static IPasswordService PasswordService { get; set; } = new PasswordService();
@@ -30,6 +34,14 @@ namespace BatchActions
         public static ITracer Tracer { get; set; } = new Tracer();
 
         public static IConnectionTerminalVariable ConnectionTerminalVariable { get; set; } = new ConnectionTerminalVariable();
+    }
+
+    public interface IAppInfo
+    {
+        /// <summary>
+        /// The version of the running program, as text (major.minor.build.revision).
+        /// </summary>
+        string PushedVersion { get; }
     }
 
     public interface IConnectionTerminalVariable
@@ -47,6 +59,13 @@ namespace BatchActions
     public interface IMasterKeyDialog
     {
         bool PromptMasterKey();
+    }
+
+    public interface IOptions
+    {
+        Daldevel.RemoteDesktopManager.AutoUpdateType AutoUpdate { get; }
+
+        bool UsePrereleaseUpdates { get; }
     }
 
     public interface IPasswordService

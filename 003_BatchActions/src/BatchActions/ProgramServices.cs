@@ -4,10 +4,19 @@ using System.IO;
 using System.Linq;
 using System.Xml.Serialization;
 using Core.Graphics;
+using Daldevel.RemoteDesktopManager;
 using Daldevel.RemoteDesktopManager.Business;
 
 namespace BatchActions
 {
+    /// <summary>
+    /// The running program's version: the version of its business layer, this assembly.
+    /// </summary>
+    public class AppInfo : IAppInfo
+    {
+        public string PushedVersion => typeof(AppInfo).Assembly.GetName().Version.ToString();
+    }
+
     /// <summary>
     /// Logs errors, and shows one in full through the dialog service.
     /// </summary>
@@ -47,6 +56,17 @@ namespace BatchActions
             [XmlAttribute]
             public string Path { get; set; }
         }
+    }
+
+    /// <summary>
+    /// The update options of the settings file: elements AutoUpdate (Release, WithPrerelease or
+    /// WithPrereleaseAndDev) and UsePrereleaseUpdates.
+    /// </summary>
+    public class Options : IOptions
+    {
+        public AutoUpdateType AutoUpdate { get; set; }
+
+        public bool UsePrereleaseUpdates { get; set; }
     }
 
     public class PathHelper : IPathHelper
