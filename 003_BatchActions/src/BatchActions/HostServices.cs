@@ -11,6 +11,8 @@ namespace BatchActions
     /// </summary>
     public static class HostServices
     {
+        public static IAppInfo AppInfo { get; set; } = new AppInfo();
+
         public static IDialogService DialogService { get; set; } = new DialogService();
 
         public static IErrorPresenter ErrorPresenter { get; set; } = new ErrorPresenter();
@@ -22,6 +24,8 @@ namespace BatchActions
         public static IProgressPresenter ProgressPresenter { get; set; } = new ProgressPresenter();
 
         public static ILicense License { get; set; } = new License();
+
+        public static IOptions Options { get; set; } = Daldevel.Utils.ApplicationOptions.Load<Options>();
 
         public static IMasterKeyDialog MasterKeyDialog { get; set; } = new MasterKeyDialog();
 
@@ -43,6 +47,14 @@ namespace BatchActions
         IImage Resize(IImage image, int width, int height);
     }
 
+    public interface IAppInfo
+    {
+        /// <summary>
+        /// The version of the running program, as text (major.minor.build.revision).
+        /// </summary>
+        string PushedVersion { get; }
+    }
+
     public interface IConnectionTerminalVariable
     {
         void Show(Connection connection);
@@ -58,6 +70,13 @@ namespace BatchActions
     public interface IMasterKeyDialog
     {
         bool PromptMasterKey();
+    }
+
+    public interface IOptions
+    {
+        Daldevel.RemoteDesktopManager.AutoUpdateType AutoUpdate { get; }
+
+        bool UsePrereleaseUpdates { get; }
     }
 
     public interface IPasswordService
