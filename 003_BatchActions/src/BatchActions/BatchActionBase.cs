@@ -37,13 +37,9 @@ namespace BatchActions
 
         protected IImage small_icon;
 
-        public IImage BigIcon => this.big_icon;
-
         public abstract BatchActionCategory Category { get; }
 
         public abstract string DisplayName { get; }
-
-        public IImage SmallIcon => this.small_icon;
 
         public abstract BatchActionResult Execute(Connection connection, BatchActionContext context);
 

@@ -270,7 +270,7 @@ namespace Daldevel.RemoteDesktopManager.Business
         }
 
         /// <summary>
-        /// Registers the last default item; none can be registered after it.
+        /// Registers the last default item, which completes them.
         /// </summary>
         protected void RegisterFinalItem(string name, bool required, object defaultValue)
         {
@@ -280,11 +280,6 @@ namespace Daldevel.RemoteDesktopManager.Business
 
         protected void RegisterItem(string name, bool required, object defaultValue)
         {
-            if (this.DefaultItemsComplete)
-            {
-                throw new InvalidOperationException("The default items of " + this.TypeName + " are complete.");
-            }
-
             this.defaultItems.Add(new RegisteredItem(name, required, defaultValue));
         }
     }
