@@ -88,7 +88,7 @@ namespace Tests.BatchActions
         }
 
         [Fact]
-        public void AnUnreachableDataSourceLoadsItsOfflineFile()
+        public void AnUnreachableDataSourceKeepsItsEntriesAndLoadsItsOfflineFile()
         {
             Connection main = Entry("main");
             main.IsDefault = true;
@@ -99,6 +99,11 @@ namespace Tests.BatchActions
                 DataSourceCache.LoadDataSource(dataSource);
                 File.Delete(dataSource.Path);
                 File.Delete(neverLoaded.Path);
+
+                Assert.False(DataSourceCache.LoadDataSource(dataSource));
+                Assert.Equal(new[] { "main", "other" }, DataSourceCache.Connections.Select(c => c.Name).ToArray());
+                Assert.NotNull(DataSourceCache.FindConnectionByName("other"));
+
                 DataSourceCache.ResetCachedIds();
 
                 Assert.True(DataSourceCache.LoadDataSource(dataSource));

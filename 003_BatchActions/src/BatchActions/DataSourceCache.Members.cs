@@ -137,11 +137,12 @@ namespace BatchActions
         }
 
         /// <summary>
-        /// In offline mode only the entries read from the offline file remain.
+        /// In offline mode only the entries read from the offline file and those of the current
+        /// data source remain.
         /// </summary>
         private static Connection[] FilterConnections(CacheItem[] items, bool offlineMode)
         {
-            return items.Where(i => !offlineMode || i.Offline).Select(i => i.Connection).ToArray();
+            return items.Where(i => !offlineMode || i.Offline || i.DataSourceId == CurrentDataSource?.ID).Select(i => i.Connection).ToArray();
         }
 
         private static string GetConnectionDescription()
@@ -259,9 +260,15 @@ namespace BatchActions
             {
                 this.Connection = connection;
                 this.Offline = offline;
+                this.DataSourceId = CurrentDataSource?.ID;
             }
 
             public Connection Connection { get; set; }
+
+            /// <summary>
+            /// The data source that was current when the entry was cached.
+            /// </summary>
+            public Guid? DataSourceId { get; }
 
             public bool Offline { get; }
         }
