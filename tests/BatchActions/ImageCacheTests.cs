@@ -111,6 +111,14 @@ namespace Tests.BatchActions
             Assert.Equal(ConnectionImageCache.ComputeImageIndex(ConnectionType.Document, null, false), ConnectionImageCache.ComputeImageIndex(DocumentConnectionType.Custom, "unknown", false));
             Assert.Same(ImageResources.DocumentVisioSmall, ConnectionImageCache.GetDocumentSmallImage(DocumentConnectionType.AddOn, new VisioAddOn().AddOnID.ToString()));
             Assert.Same(ImageResources.DocumentDefaultSmall, ConnectionImageCache.GetDocumentSmallImage(DocumentConnectionType.Custom, null));
+
+            var visio = Entry(ConnectionType.Document);
+            visio.Document.DocumentType = DocumentConnectionType.AddOn;
+            visio.Document.ConnectionSubType = new VisioAddOn().AddOnID.ToString();
+            int visioIndex = ConnectionImageCache.ComputeImageIndex(visio);
+            Assert.NotEqual(ConnectionImageCache.ComputeImageIndex(ConnectionType.Document, null, false), visioIndex);
+            Assert.Same(ImageResources.DocumentVisioSmall, ConnectionImageCache.GetSmallImageByIndex(visioIndex));
+            Assert.Same(ConnectionImageCache.GetSmallImageForConnection(visio), ConnectionImageCache.GetSmallImageByIndex(visioIndex));
         }
 
         [Fact]

@@ -98,7 +98,7 @@ namespace Daldevel.RemoteDesktopManager.Business
     public class ImageEntry<TKey> : ImageProvider
     {
         public ImageEntry(TKey entryType, string subType, IImage smallImage, IImage largeImage)
-            : base(smallImage, largeImage)
+            : base(smallImage, largeImage, subType == null ? new string[0] : new[] { subType })
         {
             this.EntryType = entryType;
             this.SubType = subType;
