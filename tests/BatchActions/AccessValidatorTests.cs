@@ -55,6 +55,7 @@ namespace Tests.BatchActions
             db.Status = "Disabled";
             Assert.False(ConnectionAccessValidator.CanOpenConnection(db));
             Assert.Equal(new[] { "ShowMessageBox: " + StatusMessage("Disabled") }, this.dialogs.Calls);
+            Assert.Contains("Disabled", this.dialogs.Calls.Single());
             Assert.False(ConnectionAccessValidator.CanOpenConnection(null));
         }
 
@@ -141,6 +142,7 @@ namespace Tests.BatchActions
             Connection web = Get("web");
             Connection db = Get("db");
             db.CredentialConnectionID = Get("cred").ID;
+            web.CheckOutMode = CheckOutMode.Automatic;
             this.dataSource.State.CheckOut(web.ID.ToString(), "alice");
             this.dataSource.State.CheckOut(Get("cred").ID.ToString(), "bob");
             Get("ops-host").CheckOutMode = CheckOutMode.Required;
@@ -155,6 +157,25 @@ namespace Tests.BatchActions
                 "ShowMessageBox: " + string.Format(MsgResources.TheCredentialEntryXIsCurrentlyCheckedOutByY, "cred", "bob"),
                 "ShowMessageBox: " + string.Format(MsgResources.TheSessionXRequiresACheckOut, "ops-host")
             }, this.dialogs.Calls);
+        }
+
+        [Fact]
+        public void TheLoggedUsersOwnCheckOutsLetHisEntriesOpenAndAutomaticOnesAreMade()
+        {
+            Connection web = Get("web");
+            Connection db = Get("db");
+            web.CheckOutMode = CheckOutMode.Automatic;
+            db.CheckOutMode = CheckOutMode.Required;
+            this.dataSource.State.CheckOut(db.ID.ToString(), SecuritySettings.LoggedUserName);
+
+            Assert.True(ConnectionAccessValidator.CanOpenConnection(web));
+            Assert.True(ConnectionAccessValidator.CanOpenConnection(web));
+            Assert.True(ConnectionAccessValidator.CanOpenConnection(db));
+
+            Assert.Empty(this.dialogs.Calls);
+            ConnectionStateInformationDetail state = this.dataSource.State.GetConnectionState(web.ID.ToString(), false);
+            Assert.True(state.IsCheckedOut);
+            Assert.Equal(SecuritySettings.LoggedUserName, state.CreationLoggedUserName);
         }
 
         [Fact]

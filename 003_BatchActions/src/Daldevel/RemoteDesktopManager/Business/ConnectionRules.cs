@@ -103,16 +103,33 @@ namespace Daldevel.RemoteDesktopManager.Business
         /// </summary>
         public static bool HasTerminalVariables(Connection connection) => TerminalVariables.Matches(connection.Host ?? string.Empty).Count > 0;
 
-        public static bool IsCheckedOutByAnySession(ConnectionStateInformationDetail state) => state != null && state.IsCheckedOut;
+        /// <summary>
+        /// True when another user holds a check-out of the entry; the logged user's own does not count.
+        /// </summary>
+        public static bool IsCheckedOutByAnySession(ConnectionStateInformationDetail state) => state != null && state.IsCheckedOut && state.CreationLoggedUserName != SecuritySettings.LoggedUserName;
 
         public static bool IsDatabaseCheckOutRequired(Connection connection) => connection.CheckOutMode == CheckOutMode.Required;
 
         /// <summary>
-        /// An automatic check-out needs the data source; the other modes need nothing here.
+        /// An automatic check-out checks the entry out for the logged user on the connected data
+        /// source; it fails offline or when another user holds the entry. The other modes need
+        /// nothing here.
         /// </summary>
         public static bool TryDatabaseCheckOut(Connection connection)
         {
-            return connection.CheckOutMode != CheckOutMode.Automatic || ConnectionTypeSettings.IsOnline(DataSourceCache.CurrentDataSource);
+            if (connection.CheckOutMode != CheckOutMode.Automatic)
+            {
+                return true;
+            }
+
+            if (!ConnectionTypeSettings.IsOnline(DataSourceCache.CurrentDataSource)
+                || IsCheckedOutByAnySession(DataSourceCache.CurrentDataSource.State.GetConnectionState(connection.ID.ToString(), true)))
+            {
+                return false;
+            }
+
+            DataSourceCache.CurrentDataSource.State.CheckOut(connection.ID.ToString(), SecuritySettings.LoggedUserName);
+            return true;
         }
 
         internal static readonly Regex TerminalVariables = new Regex(@"\$([A-Z_]+)\$");
