@@ -7,13 +7,16 @@ using BatchActions;
 using Core.Graphics;
 using Daldevel.RemoteDesktopManager;
 using Daldevel.RemoteDesktopManager.Business;
+using Daldevel.Sparkle;
+using Daldevel.Utils;
 using RemoteDesktopManager.AddOn.VmrcAddon;
 
 namespace Example
 {
     /// <summary>
-    /// Does the host program's part: creates and loads a data source, converts its terminal
-    /// entries, checks one entry before it opens and opens a VMware remote console session.
+    /// Does the host program's part: runs the startup update check, creates and loads a data
+    /// source, converts its terminal entries, checks one entry before it opens and opens a VMware
+    /// remote console session.
     /// </summary>
     public static class Program
     {
@@ -21,6 +24,13 @@ namespace Example
         {
             var dialogs = new ConsoleDialogs();
             HostServices.DialogService = dialogs;
+
+            // The program's start runs the update check when the settings ask for it.
+            if (ApplicationOptions.UpdaterPreferences.CheckForUpdateAtStartup)
+            {
+                UpdateChecker.ConfigureAndCheckForUpdates();
+                Console.WriteLine("Update check: " + string.Join("; ", SUUpdater.SharedUpdater.Checks));
+            }
 
             var dataSource = new SQLiteDataSource { Name = "Example", Path = Path.Combine(Path.GetTempPath(), "example-" + Guid.NewGuid() + ".db") };
             dataSource.SaveConnection(new Connection { Name = "web", ConnectionType = ConnectionType.SSHShell, Group = "Servers", Host = "web.example.org", HostPort = 22 });

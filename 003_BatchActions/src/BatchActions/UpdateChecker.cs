@@ -13,7 +13,7 @@ using System.Windows.Forms;
 
 namespace BatchActions
 {
-    static class UpdateChecker
+    public static class UpdateChecker
     {
         /// <summary>
         /// Guard against re-entry while a check is running; it is a plain flag with no thread
