@@ -50,8 +50,9 @@ namespace Example
 
             var console = new VmrcConfiguration { Hostname = "vcenter.example.org", UserName = "administrator@vsphere.local", Password = "Secret-123", VMWareConsole = VMWareConsoleType.VMRC, VMName = "web-01" };
             var addOn = new VMwareVmrcAddOn();
+            int messages = dialogs.Messages;
             Console.WriteLine("VMwareVmrcAddOn.ConnectExternal: " + (addOn.ConnectExternal(console.ToXml())?.ToString() ?? "null (the console opens in the background)"));
-            for (int i = 0; i < 150 && dialogs.Messages == 0; i++)
+            for (int i = 0; i < 150 && dialogs.Messages == messages; i++)
             {
                 Thread.Sleep(100);
             }
