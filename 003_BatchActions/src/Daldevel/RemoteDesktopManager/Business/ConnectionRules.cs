@@ -104,7 +104,8 @@ namespace Daldevel.RemoteDesktopManager.Business
         public static bool HasTerminalVariables(Connection connection) => TerminalVariables.Matches(connection.Host ?? string.Empty).Count > 0;
 
         /// <summary>
-        /// True when another user holds a check-out of the entry; the logged user's own does not count.
+        /// True when another user holds a check-out of the entry; the logged user's own does not
+        /// count.
         /// </summary>
         public static bool IsCheckedOutByAnySession(ConnectionStateInformationDetail state) => state != null && state.IsCheckedOut && state.CreationLoggedUserName != SecuritySettings.LoggedUserName;
 
