@@ -65,13 +65,20 @@ namespace Daldevel.VMware
             lock (this.serviceLock)
             {
                 this.LoginByUsernameAndPassword();
-                VimApi.ManagedObjectReference virtualMachineRef = new VimApi.ManagedObjectReference { type = "VirtualMachine", Value = virtualMachineId };
-                // The ticket is returned after logout; it is held by the caller, not by this
-                // client's session.
-                VimApi.VirtualMachineTicket virtualMachineTicket = this.Service.AcquireTicket(virtualMachineRef, "webmks");
-                this.Logout();
 
-                return virtualMachineTicket;
+                try
+                {
+                    VimApi.ManagedObjectReference virtualMachineRef = new VimApi.ManagedObjectReference { type = "VirtualMachine", Value = virtualMachineId };
+                    // The ticket is returned after logout; it is held by the caller, not by this
+                    // client's session.
+                    VimApi.VirtualMachineTicket virtualMachineTicket = this.Service.AcquireTicket(virtualMachineRef, "webmks");
+
+                    return virtualMachineTicket;
+                }
+                finally
+                {
+                    this.Logout();
+                }
             }
         }
 
@@ -86,8 +93,15 @@ namespace Daldevel.VMware
             lock (this.serviceLock)
             {
                 this.LoginByUsernameAndPassword();
-                virtualMachinePropertyObject = this.RetrieveNonTraversalProperty(virtualMachineRef, "VirtualMachine", VMwareHelper.VMProperties);
-                this.Logout();
+
+                try
+                {
+                    virtualMachinePropertyObject = this.RetrieveNonTraversalProperty(virtualMachineRef, "VirtualMachine", VMwareHelper.VMProperties);
+                }
+                finally
+                {
+                    this.Logout();
+                }
             }
 
 
@@ -111,62 +125,68 @@ namespace Daldevel.VMware
             lock (this.serviceLock)
             {
                 this.LoginByUsernameAndPassword();
-                // Get all datacenters.
-                var rootFolderDatacenterObjects = this.RetrieveFolderContents(ServiceContent.rootFolder, "Datacenter");
 
-                // Empty datacenter list skips straight to logout and returns null.
-                if (rootFolderDatacenterObjects.Length > 0)
+                try
                 {
-                    foreach (VimApi.ObjectContent datacenterObject in rootFolderDatacenterObjects)
+                    // Get all datacenters.
+                    var rootFolderDatacenterObjects = this.RetrieveFolderContents(ServiceContent.rootFolder, "Datacenter");
+
+                    // Empty datacenter list skips straight to logout and returns null.
+                    if (rootFolderDatacenterObjects.Length > 0)
                     {
-                        VimApi.ManagedObjectReference datacenterRef = datacenterObject.obj;
-
-                        if (datacenterRef != null)
+                        foreach (VimApi.ObjectContent datacenterObject in rootFolderDatacenterObjects)
                         {
-                            // Get all folders per datacenter
-                            var vmFolder = this.RetrieveProperty(datacenterRef, "Datacenter", "Folder", "vmFolder");
+                            VimApi.ManagedObjectReference datacenterRef = datacenterObject.obj;
 
-                            if (vmFolder != null)
+                            if (datacenterRef != null)
                             {
-                                VimApi.ManagedObjectReference vmFolderRef = vmFolder.obj;
+                                // Get all folders per datacenter
+                                var vmFolder = this.RetrieveProperty(datacenterRef, "Datacenter", "Folder", "vmFolder");
 
-                                if (vmFolderRef != null)
+                                if (vmFolder != null)
                                 {
-                                    // Get sub-folders and VMs.
-                                    var vmFolderContents = this.RetrieveFolderContents(vmFolderRef, "VirtualMachine", VMwareHelper.VMProperties);
+                                    VimApi.ManagedObjectReference vmFolderRef = vmFolder.obj;
 
-                                    for (int i = 0; i < vmFolderContents.Length; i++)
+                                    if (vmFolderRef != null)
                                     {
-                                        VimApi.ManagedObjectReference virtualMachineRef = vmFolderContents[i].obj;
-                                        VimApi.DynamicProperty[] properties = vmFolderContents[i].propSet;
+                                        // Get sub-folders and VMs.
+                                        var vmFolderContents = this.RetrieveFolderContents(vmFolderRef, "VirtualMachine", VMwareHelper.VMProperties);
 
-                                        if (properties != null && virtualMachineRef != null)
+                                        for (int i = 0; i < vmFolderContents.Length; i++)
                                         {
-                                            VMwareResult virtualMachineResult = VMwareHelper.ResultFromProperties(virtualMachineRef, properties);
+                                            VimApi.ManagedObjectReference virtualMachineRef = vmFolderContents[i].obj;
+                                            VimApi.DynamicProperty[] properties = vmFolderContents[i].propSet;
 
-                                            if (virtualMachineResult != null)
+                                            if (properties != null && virtualMachineRef != null)
                                             {
-                                                if (virtualMachineResult.Name == name)
+                                                VMwareResult virtualMachineResult = VMwareHelper.ResultFromProperties(virtualMachineRef, properties);
+
+                                                if (virtualMachineResult != null)
                                                 {
-                                                    foundVirtualMachine = virtualMachineResult;
-                                                    break;
+                                                    if (virtualMachineResult.Name == name)
+                                                    {
+                                                        foundVirtualMachine = virtualMachineResult;
+                                                        break;
+                                                    }
                                                 }
                                             }
                                         }
-                                    }
 
-                                    if (foundVirtualMachine != null)
-                                    {
-                                        break;
+                                        if (foundVirtualMachine != null)
+                                        {
+                                            break;
+                                        }
                                     }
                                 }
                             }
                         }
+
                     }
-
                 }
-
-                this.Logout();
+                finally
+                {
+                    this.Logout();
+                }
             }
 
             return foundVirtualMachine;
@@ -183,52 +203,58 @@ namespace Daldevel.VMware
             lock (this.serviceLock)
             {
                 this.LoginByUsernameAndPassword();
-                // Get all datacenters.
-                var rootFolderDatacenterObjects = this.RetrieveFolderContents(ServiceContent.rootFolder, "Datacenter");
 
-                if (rootFolderDatacenterObjects.Length > 0)
+                try
                 {
-                    foreach (VimApi.ObjectContent datacenterObject in rootFolderDatacenterObjects)
+                    // Get all datacenters.
+                    var rootFolderDatacenterObjects = this.RetrieveFolderContents(ServiceContent.rootFolder, "Datacenter");
+
+                    if (rootFolderDatacenterObjects.Length > 0)
                     {
-                        VimApi.ManagedObjectReference datacenterRef = datacenterObject.obj;
-
-                        if (datacenterRef != null)
+                        foreach (VimApi.ObjectContent datacenterObject in rootFolderDatacenterObjects)
                         {
-                            // Get all folders per datacenter
-                            var vmFolder = this.RetrieveProperty(datacenterRef, "Datacenter", "Folder", "vmFolder");
+                            VimApi.ManagedObjectReference datacenterRef = datacenterObject.obj;
 
-                            if (vmFolder != null)
+                            if (datacenterRef != null)
                             {
-                                VimApi.ManagedObjectReference vmFolderRef = vmFolder.obj;
+                                // Get all folders per datacenter
+                                var vmFolder = this.RetrieveProperty(datacenterRef, "Datacenter", "Folder", "vmFolder");
 
-                                if (vmFolderRef != null)
+                                if (vmFolder != null)
                                 {
-                                    // Get sub-folders and VMs.
-                                    var vmFolderContents = this.RetrieveFolderContents(vmFolderRef, "VirtualMachine", VMwareHelper.VMProperties);
+                                    VimApi.ManagedObjectReference vmFolderRef = vmFolder.obj;
 
-                                    for (int i = 0; i < vmFolderContents.Length; i++)
+                                    if (vmFolderRef != null)
                                     {
-                                        VimApi.ManagedObjectReference virtualMachineRef = vmFolderContents[i].obj;
-                                        VimApi.DynamicProperty[] properties = vmFolderContents[i].propSet;
+                                        // Get sub-folders and VMs.
+                                        var vmFolderContents = this.RetrieveFolderContents(vmFolderRef, "VirtualMachine", VMwareHelper.VMProperties);
 
-                                        if (properties != null && virtualMachineRef != null)
+                                        for (int i = 0; i < vmFolderContents.Length; i++)
                                         {
-                                            VMwareResult virtualMachineResult = VMwareHelper.ResultFromProperties(virtualMachineRef, properties);
+                                            VimApi.ManagedObjectReference virtualMachineRef = vmFolderContents[i].obj;
+                                            VimApi.DynamicProperty[] properties = vmFolderContents[i].propSet;
 
-                                            if (virtualMachineResult != null)
+                                            if (properties != null && virtualMachineRef != null)
                                             {
-                                                virtualMachines.Add(virtualMachineResult);
+                                                VMwareResult virtualMachineResult = VMwareHelper.ResultFromProperties(virtualMachineRef, properties);
+
+                                                if (virtualMachineResult != null)
+                                                {
+                                                    virtualMachines.Add(virtualMachineResult);
+                                                }
                                             }
                                         }
                                     }
                                 }
                             }
                         }
+
                     }
-
                 }
-
-                this.Logout();
+                finally
+                {
+                    this.Logout();
+                }
             }
 
             return virtualMachines;
@@ -267,8 +293,15 @@ namespace Daldevel.VMware
             lock (this.serviceLock)
             {
                 this.LoginByUsernameAndPassword();
-                task = this.Service.PowerOffVM_Task(virtualMachineRef);
-                this.Logout();
+
+                try
+                {
+                    task = this.Service.PowerOffVM_Task(virtualMachineRef);
+                }
+                finally
+                {
+                    this.Logout();
+                }
             }
 
             return task;
@@ -283,9 +316,14 @@ namespace Daldevel.VMware
             {
                 this.LoginByUsernameAndPassword();
 
-                task = this.Service.PowerOnVM_Task(virtualMachineRef, null);
-
-                this.Logout();
+                try
+                {
+                    task = this.Service.PowerOnVM_Task(virtualMachineRef, null);
+                }
+                finally
+                {
+                    this.Logout();
+                }
             }
 
             return task;
@@ -301,8 +339,15 @@ namespace Daldevel.VMware
             lock (this.serviceLock)
             {
                 this.LoginByUsernameAndPassword();
-                this.Service.RebootGuestAsync(virtualMachineRef);
-                this.Logout();
+
+                try
+                {
+                    this.Service.RebootGuest(virtualMachineRef);
+                }
+                finally
+                {
+                    this.Logout();
+                }
             }
         }
 
@@ -313,8 +358,15 @@ namespace Daldevel.VMware
             lock (this.serviceLock)
             {
                 this.LoginByUsernameAndPassword();
-                this.Service.ShutdownGuestAsync(virtualMachineRef);
-                this.Logout();
+
+                try
+                {
+                    this.Service.ShutdownGuest(virtualMachineRef);
+                }
+                finally
+                {
+                    this.Logout();
+                }
             }
         }
 
@@ -358,8 +410,15 @@ namespace Daldevel.VMware
             lock (this.serviceLock)
             {
                 this.LoginByUsernameAndPassword();
-                task = this.Service.SuspendVM_Task(virtualMachineRef);
-                this.Logout();
+
+                try
+                {
+                    task = this.Service.SuspendVM_Task(virtualMachineRef);
+                }
+                finally
+                {
+                    this.Logout();
+                }
             }
 
             return task;
@@ -373,47 +432,57 @@ namespace Daldevel.VMware
         {
             Task.Run(() =>
             {
-                lock (this.serviceLock)
+                try
                 {
-                    this.LoginByUsernameAndPassword();
-
-                    Stopwatch stopwatch = new Stopwatch();
-
-                    stopwatch.Start();
-
-                    bool taskRunning = true;
-
-                    do
+                    lock (this.serviceLock)
                     {
-                        // Limiting to 6 seconds.
-                        if (stopwatch.Elapsed > TimeSpan.FromMilliseconds(6 * 1000))
+                        this.LoginByUsernameAndPassword();
+
+                        try
                         {
-                            break;
+                            Stopwatch stopwatch = new Stopwatch();
+
+                            stopwatch.Start();
+
+                            bool taskRunning = true;
+
+                            do
+                            {
+                                // Limiting to 6 seconds.
+                                if (stopwatch.Elapsed > TimeSpan.FromMilliseconds(6 * 1000))
+                                {
+                                    break;
+                                }
+
+                                var taskProperty = this.RetrieveNonTraversalProperty(task, "Task", new string[] { "info.state" });
+
+                                // A task the server no longer returns ends polling as if finished.
+                                if (taskProperty == null)
+                                {
+                                    break;
+                                }
+
+                                VimApi.TaskInfoState? state = VMwareHelper.GetCastedProperty<VimApi.TaskInfoState>("info.state", taskProperty.propSet);
+
+                                // A missing state reads as null, which ends the loop like a finished task.
+                                taskRunning = state == VimApi.TaskInfoState.running || state == VimApi.TaskInfoState.queued;
+
+                                Thread.Sleep(1000);
+                            }
+                            while (taskRunning);
                         }
-
-                        var taskProperty = this.RetrieveNonTraversalProperty(task, "Task", new string[] { "info.state" });
-
-                        // A task the server no longer returns ends polling as if finished.
-                        if (taskProperty == null)
+                        finally
                         {
-                            break;
+                            this.Logout();
                         }
-
-                        VimApi.TaskInfoState? state = VMwareHelper.GetCastedProperty<VimApi.TaskInfoState>("info.state", taskProperty.propSet);
-
-                        // A missing state reads as null, which ends the loop like a finished task.
-                        taskRunning = state == VimApi.TaskInfoState.running || state == VimApi.TaskInfoState.queued;
-
-                        Thread.Sleep(1000);
                     }
-                    while (taskRunning);
-
-                    this.Logout();
                 }
-
-                // Runs after logout and outside the lock, whether the task succeeded, failed or
-                // timed out.
-                action.Invoke();
+                finally
+                {
+                    // Runs after logout and outside the lock, whether the task succeeded, failed or
+                    // timed out, or the polling itself failed.
+                    action.Invoke();
+                }
             });
         }
 

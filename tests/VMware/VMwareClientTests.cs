@@ -94,7 +94,9 @@ namespace Tests.VMware
             VMwareResult web = this.client.GetVM("vm-101");
 
             this.client.RestartGuest(web);
+            // The restart has run before the call returns: the guest's uptime starts again.
             Assert.Equal(VimApi.VirtualMachinePowerState.poweredOn, this.client.GetVM("vm-101").Status);
+            Assert.Equal(0, this.client.GetVM("vm-101").QuickStats.uptimeSeconds);
             this.client.ShutdownGuest(web);
             Assert.Equal(VimApi.VirtualMachinePowerState.poweredOff, this.client.GetVM("vm-101").Status);
 
