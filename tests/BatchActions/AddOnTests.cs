@@ -75,7 +75,7 @@ namespace Tests.BatchActions
             string shared = Path.Combine(Path.GetTempPath(), Guid.NewGuid().ToString());
             string local = Path.Combine(Path.GetTempPath(), Guid.NewGuid().ToString());
             WriteSession(shared, "web", "web01.example.org");
-            WriteSession(local, "web", "local01.example.org");
+            WriteSession(local, "web", "local01.example.org", "S:\"Hostname\"=");
             string preferences = "/Users/" + Environment.UserName + "/Library/Preferences";
             bool madeUsers = !Directory.Exists("/Users");
             Directory.CreateDirectory(preferences);
@@ -87,6 +87,9 @@ namespace Tests.BatchActions
                 Assert.Equal("web01.example.org", addOn.GetHost(new SecureCRTConfiguration { SharedSessionsDirectory = shared, SessionName = "web" }.ToXml()));
                 Assert.Equal("local01.example.org", addOn.GetHost(new SecureCRTConfiguration { SessionName = "web" }.ToXml()));
                 Assert.Null(addOn.GetHost(new SecureCRTConfiguration { SessionName = "other" }.ToXml()));
+
+                File.WriteAllText(Path.Combine(preferences, "com.vandyke.SecureCRT.plist"), "<?xml version=\"1.0\"?><plist version=\"1.0\"><dict><key>Other</key><string>x</string></dict></plist>");
+                Assert.Null(addOn.GetHost(new SecureCRTConfiguration { SessionName = "web" }.ToXml()));
             }
             finally
             {
@@ -178,7 +181,7 @@ namespace Tests.BatchActions
         }
 
         [Fact]
-        public void AnEmptyPromptedNameOpensNothingAndOldConsoleTypesShowTheirMessage()
+        public void AnEmptyPromptedNameOpensNothingAndOldConsoleTypesAndRejectedLoginsShowTheirMessage()
         {
             var prompted = Vmrc(VMWareConsoleType.VMRC);
             prompted.PromptForVMName = true;
@@ -195,6 +198,13 @@ namespace Tests.BatchActions
 
                 Assert.Equal("ShowInputDialog: " + UIResources.FrmEnterAVMName_Title, dialogs.Calls[0]);
                 Assert.Equal(new[] { "ShowMessage: " + MsgResources.VMwarePlayerNotSupportedMac, "ShowMessage: " + MsgResources.VMwareRemoteConsoleVersionNotSupportedAnymorePleaseChangeSettings }, dialogs.Calls.Skip(1).OrderBy(c => c).ToArray());
+
+                var rejected = Vmrc(VMWareConsoleType.VMId);
+                rejected.Password = "wrong";
+                new VMwareVmrcAddOn().ConnectExternal(rejected.ToXml());
+                Assert.True(Wait.Until(() => dialogs.Calls.Count == 5));
+                Assert.Equal("ShowMessage: " + new VimApi.InvalidLoginException().Message, dialogs.Calls[3]);
+                Assert.StartsWith("ShowError: " + typeof(VimApi.InvalidLoginException).FullName, dialogs.Calls[4]);
             }
         }
 
@@ -203,10 +213,10 @@ namespace Tests.BatchActions
             return new VmrcConfiguration { Hostname = "vcenter.test", UserName = VMwareClientTests.User, Password = VMwareClientTests.Password, VMWareConsole = console, VMName = "lab-test-01", VMid = "vm-101" };
         }
 
-        private static void WriteSession(string folder, string name, string host)
+        private static void WriteSession(string folder, string name, string host, string hostLine = "S:\"Hostname (SERVERNAME)\"=$")
         {
             Directory.CreateDirectory(Path.Combine(folder, "Sessions"));
-            File.WriteAllText(Path.Combine(folder, "Sessions", name + ".ini"), "S:\"Protocol Name\"=SSH2\nS:\"Hostname (SERVERNAME)\"=$" + host + "\n");
+            File.WriteAllText(Path.Combine(folder, "Sessions", name + ".ini"), "S:\"Protocol Name\"=SSH2\n" + hostLine + host + "\n");
         }
     }
 }

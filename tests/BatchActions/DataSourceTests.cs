@@ -117,19 +117,30 @@ namespace Tests.BatchActions
         }
 
         [Fact]
-        public void IntegratedSecurityOnSqlServerEndsTheLoad()
+        public void IntegratedSecurityOnSqlServerGoesOnWithContinueAndEndsTheLoadOtherwise()
         {
             var dataSource = new SQLServerConnectionDataSource { Name = "sql", Server = "sql.test", IntegratedSecurity = true };
 
             using (var dialogs = new ScriptedDialogService(System.Windows.Forms.DialogResult.No))
             {
-                Assert.True(DataSourceCache.LoadDataSource(dataSource));
+                Assert.False(DataSourceCache.LoadDataSource(dataSource));
 
                 Assert.Equal(new[] { "Question: " + StringTable.GetString(900823), "ShowPasswordDialog: " + StringTable.GetString(900928) }, dialogs.Calls);
             }
 
             Assert.False(DataSourceCache.IsReady);
             Assert.True(dataSource.UserCancelled);
+
+            var continued = new SQLServerConnectionDataSource { Name = "sql", Server = "sql.test", IntegratedSecurity = true };
+            using (var dialogs = new ScriptedDialogService(System.Windows.Forms.DialogResult.Yes))
+            {
+                DataSourceCache.LoadDataSource(continued);
+
+                Assert.Equal("Question: " + StringTable.GetString(900823), dialogs.Calls.First());
+                Assert.DoesNotContain("ShowPasswordDialog: " + StringTable.GetString(900928), dialogs.Calls);
+            }
+
+            Assert.False(continued.UserCancelled);
         }
 
         [Fact]
@@ -194,7 +205,7 @@ namespace Tests.BatchActions
 
                 Assert.ThrowsAny<Exception>(() => new ConvertSshToITermAction().Execute(DataSourceCache.FindConnectionByName("web"), null));
 
-                Assert.Equal(0, dataSource.RefreshDepth);
+                Assert.Equal(0, dataSource.SuspendDepth);
                 Assert.DoesNotContain("RefreshContent", dialogs.Calls);
             }
         }

@@ -92,6 +92,10 @@ namespace Tests.BatchActions
             Assert.Equal(embeddedIndex, ConnectionImageCache.ComputeImageIndex(embedded, true));
             Assert.Equal(namedIndex + 1, ConnectionImageCache.ComputeImageIndex(named, true));
 
+            var unknown = Entry(ConnectionType.Document, imageName: "NoSuchImage");
+            ConnectionImageCache.CacheCustomImages(new[] { unknown });
+            Assert.Equal(typeIndex, ConnectionImageCache.ComputeImageIndex(unknown));
+
             ApplicationOptions.UpdaterPreferences.DisableCustomImages = true;
             try
             {

@@ -547,7 +547,7 @@ namespace BatchActions
                     return ComputeImageIndex(connection.DataEntry, isNeedToCreateTransParency);
 
                 case ConnectionType.CredentialResolver:
-                    return ComputeImageIndex(connection.Credentials.CredentialType, connection.ConnectionSubType, isNeedToCreateTransParency);
+                    return ComputeImageIndex(connection.Credentials.CredentialType, connection.Credentials.ConnectionSubType, isNeedToCreateTransParency);
 
                 case ConnectionType.VPN:
                     return ComputeImageIndex(connection.VPN.Application, connection.VPN.ApplicationSubType, isNeedToCreateTransParency);
@@ -1136,10 +1136,14 @@ namespace BatchActions
         /// <summary>
         /// Same bookkeeping as AddImage, but it also appends straight to SmallImageList and
         /// LargeImageList. This keeps their positions aligned with _imageIndex without a full
-        /// rebuild. An existing key returns before anything is added, including the faded variant.
+        /// rebuild. An existing key returns before anything is added, including the faded variant,
+        /// and like AddImage a pair with a null image is skipped.
         /// </summary>
         private static void AddImageToLists(IImage smallIcon, IImage bigIcon, string key, bool isAddTransparancy = false)
         {
+            if (smallIcon == null || bigIcon == null)
+                return;
+
             key = key.ToUpper();
             if (_imageIndex.ContainsKey(key))
                 return;

@@ -41,7 +41,7 @@ namespace BatchActions
 
             // Paired with ResumeDataSource in the finally block, so it runs even when conversion
             // or saving throws.
-            DataSourceCache.CurrentDataSource.RefreshDataSource();
+            DataSourceCache.CurrentDataSource.SuspendDataSource();
             try {
                 // Host and port are read from the resolved entry before the connection type
                 // changes, so they reflect the old SSH, Telnet, rlogin or PuTTY entry.

@@ -359,9 +359,9 @@ namespace BatchActions
 			
 			foreach(CountryInfo country in Countries)
 			{
-				// Comparing codes with culture-sensitive upper-casing lets "xx" and "XX" match.
+				// Comparing codes upper-cased with the invariant culture lets "xx" and "XX" match.
 				// The result is a display name in the culture captured when the list was built.
-				if(country.CountryCode.ToUpper() == countryCode.ToUpper())
+				if(country.CountryCode.ToUpperInvariant() == countryCode.ToUpperInvariant())
 				{
 					return country.CountryName;
 				}

@@ -178,9 +178,9 @@ namespace BatchActions
                         SyncCache.Clear();
                     }
 
-                    // Integrated security always ends the load here. The password window opens
-                    // only when the question is answered No. Either way the data source is marked
-                    // not ready and cancelled by the user, and the method still returns true.
+                    // With integrated security, Continue goes on with the load. Answered No, the
+                    // password window opens and the load ends: the data source is marked not
+                    // ready and cancelled by the user, and the method returns false.
                     if (dataSource is SQLServerConnectionDataSource)
                     {
                         if (((SQLServerConnectionDataSource)dataSource).IntegratedSecurity)
@@ -188,10 +188,10 @@ namespace BatchActions
                             if (HostServices.DialogService.Question(null, StringTable.GetString(900823), UIResources.butContinue, UIResources.butDetails, null) == DialogResult.No)
                             {
                                 HostServices.PasswordService.OpenPasswordWindow(StringTable.GetString(900928));
+                                IsReady = false;
+                                CurrentDataSource.UserCancelled = true;
+                                return false;
                             }
-                            IsReady = false;
-                            CurrentDataSource.UserCancelled = true;
-                            return true;
                         }
                     }
 

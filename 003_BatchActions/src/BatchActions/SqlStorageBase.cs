@@ -166,7 +166,7 @@ namespace BatchActions
                     {
                         if (String.IsNullOrWhiteSpace(advanceSearchCriteria))
                         {
-                            advanceSearchCriteria = "And (" + criteria + ")";
+                            advanceSearchCriteria = "(" + criteria + ")";
                         }
                         else
                         {

@@ -41,7 +41,7 @@ namespace BatchActions
             string path = string.Empty;
 
             if (url.Contains(StringTable.GetString(9801))) {
-                var parts = url.Split(new string[] { StringTable.GetString(9801) }, StringSplitOptions.None);
+                var parts = url.Split(new string[] { StringTable.GetString(9801) }, 2, StringSplitOptions.None);
                 id = parts[0];
                 path = StringTable.GetString(9801) + parts[1];
             }

@@ -147,10 +147,10 @@ namespace Daldevel.RemoteDesktopManager.Business
         public OfflineMode OfflineMode { get; set; }
 
         /// <summary>
-        /// How many callers have the data source held for a refresh; changes are not watched for
-        /// while it is above zero.
+        /// How many callers have the data source suspended; changes are not watched for while it
+        /// is above zero.
         /// </summary>
-        public int RefreshDepth { get; private set; }
+        public int SuspendDepth { get; private set; }
 
         /// <summary>
         /// The current repository; null for the default one.
@@ -211,9 +211,9 @@ namespace Daldevel.RemoteDesktopManager.Business
             return new DataSourceSettings { OfflineMode = this.OfflineMode, SecurityProviderSettings = this.SecurityProviderSettings };
         }
 
-        public void RefreshDataSource()
+        public void SuspendDataSource()
         {
-            this.RefreshDepth++;
+            this.SuspendDepth++;
         }
 
         /// <summary>
@@ -230,7 +230,7 @@ namespace Daldevel.RemoteDesktopManager.Business
 
         public void ResumeDataSource()
         {
-            this.RefreshDepth = Math.Max(0, this.RefreshDepth - 1);
+            this.SuspendDepth = Math.Max(0, this.SuspendDepth - 1);
         }
 
         /// <summary>

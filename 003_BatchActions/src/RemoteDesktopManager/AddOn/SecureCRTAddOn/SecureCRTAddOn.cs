@@ -33,7 +33,7 @@ namespace RemoteDesktopManager.AddOn.SecureCRTAddOn
                 var defaults = NSDictionary.FromFile("/Users/"+Environment.UserName+"/Library/Preferences/com.vandyke.SecureCRT.plist");
                 if (defaults != null)
                 {
-                    return defaults.ValueForKey((NSString)"LogSessions Default Path").ToString();
+                    return defaults.ValueForKey((NSString)"LogSessions Default Path")?.ToString() ?? string.Empty;
                 }
 
                 return string.Empty;
@@ -278,6 +278,10 @@ namespace RemoteDesktopManager.AddOn.SecureCRTAddOn
 						
 							return serverName;
 						}
+
+						// An ordinary host name line holds the host after "=".
+						string hostName = line.Substring(line.IndexOf("=") + 1).Trim();
+						return string.IsNullOrEmpty(hostName) ? null : hostName;
 					}
 				}
 				

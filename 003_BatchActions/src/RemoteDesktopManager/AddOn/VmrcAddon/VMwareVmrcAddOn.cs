@@ -249,13 +249,13 @@ namespace RemoteDesktopManager.AddOn.VmrcAddon
 
                         break;
                     case Daldevel.RemoteDesktopManager.VMWareConsoleType.RemoteConsole:
-                        bool result2 = HostServices.DialogService.ShowMessage(Daldevel.RemoteDesktopManager.Properties.MsgResources.VMwareRemoteConsoleVersionNotSupportedAnymorePleaseChangeSettings,
-                                                             false);
+                        HostServices.DialogService.Invokable(() => HostServices.DialogService.ShowMessage(Daldevel.RemoteDesktopManager.Properties.MsgResources.VMwareRemoteConsoleVersionNotSupportedAnymorePleaseChangeSettings,
+                                                             false));
                         break;
 
                     case Daldevel.RemoteDesktopManager.VMWareConsoleType.VMWarePlayer:
-                        bool result3 = HostServices.DialogService.ShowMessage(Daldevel.RemoteDesktopManager.Properties.MsgResources.VMwarePlayerNotSupportedMac,
-                                                             false);
+                        HostServices.DialogService.Invokable(() => HostServices.DialogService.ShowMessage(Daldevel.RemoteDesktopManager.Properties.MsgResources.VMwarePlayerNotSupportedMac,
+                                                             false));
                         break;
 
                     case Daldevel.RemoteDesktopManager.VMWareConsoleType.NATSubNetwork:
@@ -269,6 +269,11 @@ namespace RemoteDesktopManager.AddOn.VmrcAddon
                 }
 
             });
+            task.ContinueWith(failed => HostServices.DialogService.Invokable(() =>
+            {
+                HostServices.DialogService.ShowMessage(failed.Exception.InnerException.Message, false);
+                HostServices.ErrorPresenter.ShowDetailed(failed.Exception.InnerException);
+            }), System.Threading.Tasks.TaskContinuationOptions.OnlyOnFaulted);
 
             return null;
 		}

@@ -152,7 +152,14 @@ namespace Daldevel.RemoteDesktopManager.Business.DataSources
                 // The session key is kept as a hex string, so it is converted to bytes, decrypted,
                 // encrypted again and converted back to hex before the object is serialized again.
                 // Only this field changes; the rest of the token object is written back as loaded.
+                // An empty or failed round trip skips the row like an unloadable token.
                 byte[] sessionKey = CryptoUtils.Encrypt(CryptoUtils.Decrypt(StringUtils.HexStringToByteArray(tokenInfo.SafeSessionKey), this.EncryptionKey), this.InitVector);
+                if (ArrayUtils.IsNullOrEmpty(sessionKey))
+                {
+                    ErrorLogger.LogError(StringTable.GetString(990231) + name);
+                    return false;
+                }
+
                 tokenInfo.SafeSessionKey = StringUtils.ByteArrayToHexString(sessionKey);
                 string serialized = SerializationUtils.SaveObjectToString(tokenInfo);
                 parameters.Add(this.Owner.CreateParameter(string.Format(StringTable.GetString(990365), index), serialized));
