@@ -21,7 +21,7 @@ namespace BatchActions
 
         private static string cachedDataSourceId;
 
-        private static string cachedDataSourceType;
+        private static string cachedConnectionString;
 
         private static DataSourceSettings dataSourceSettings;
 

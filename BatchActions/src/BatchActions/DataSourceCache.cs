@@ -31,7 +31,7 @@ namespace BatchActions
             {
                 try
                 {
-                    bool ret = DataSourceLookup.SyncConnections(connections, true);
+                    DataSourceLookup.SyncConnections(connections, true);
                 }
                 catch (OfflineDataSourceException)
                 {
@@ -56,15 +56,15 @@ namespace BatchActions
         {
             // The type and subtype pair selects the resolver. Types without one pass through
             // unchanged.
-            ConnectionResolver variationManager = ResolverFactory.GetManager(connection.ConnectionType, connection.ConnectionSubType);
+            ConnectionResolver resolver = ResolverFactory.GetManager(connection.ConnectionType, connection.ConnectionSubType);
 
-            if (variationManager == null)
+            if (resolver == null)
             {
                 return connection;
             }
             else
             {
-                return variationManager.GetNonEmbedConnection(connection);
+                return resolver.GetNonEmbedConnection(connection);
             }
         }
 
@@ -97,7 +97,7 @@ namespace BatchActions
                 // the user is told. Other online subscriptions pass.
                 if (dsRDMO.SubscriptionType == RDMOSubscriptionType.PRO_1YEAR || dsRDMO.SubscriptionType == RDMOSubscriptionType.PRO_3YEAR)
                 {
-                    bool ret = EditionChecker.EditProRDMODatabaseNotEnterprise(string.Format(MsgResources.EnterpriseAndProRDMODatabasesAreOnlySupportedInTheXEdition, EditionChecker.FamilyName));
+                    EditionChecker.EditProRDMODatabaseNotEnterprise(string.Format(MsgResources.EnterpriseAndProRDMODatabasesAreOnlySupportedInTheXEdition, EditionChecker.FamilyName));
                     return false;
                 }
             }
@@ -112,7 +112,7 @@ namespace BatchActions
             // After this, IsCachedDataSource returns false for any data source, so the next load
             // treats it as changed.
             cachedDataSourceId = String.Empty;
-            cachedDataSourceType = String.Empty;
+            cachedConnectionString = String.Empty;
         }
 
         /// <summary>
@@ -173,7 +173,7 @@ namespace BatchActions
                     if (dataSourceChanged || !dataSource.SupportIntelligentCaching || dataSource.CacheConstraint(ConnectionStoreBase.UserChanges))
                     {
                         UndoAfterFailed(true);
-                        ((Collection<Connection>)ConnectionStore.Connections).Clear();
+                        ConnectionStore.Connections.Clear();
                         ConnectionRegistry.SyncConnections.Clear();
                         SyncCache.Clear();
                     }
@@ -304,12 +304,12 @@ namespace BatchActions
                 finally
                 {
                     // Runs even on early returns and failures, so the next call compares against
-                    // this data source. The type is stored lower-cased, and IsCachedDataSource
-                    // compares it ignoring case.
+                    // this data source. The connection string is stored lower-cased, and
+                    // IsCachedDataSource compares it ignoring case.
                     cachedDataSourceId = dataSource.ID.ToString();
-                    cachedDataSourceType = dataSource.ConnectionString.ToLowerInvariant();
+                    cachedConnectionString = dataSource.ConnectionString.ToLowerInvariant();
 
-                    RepositoryLabels.Update((RepositoryEntity)null);
+                    RepositoryLabels.Update(null);
 
                     // Cached connections are filtered for offline mode, passed through the
                     // connection filter and sorted. The cache is then refilled only when something
@@ -377,7 +377,7 @@ namespace BatchActions
                 return false;
             }
 
-            if (!String.Equals(cachedDataSourceType, dataSource.ConnectionString, StringComparison.OrdinalIgnoreCase))
+            if (!String.Equals(cachedConnectionString, dataSource.ConnectionString, StringComparison.OrdinalIgnoreCase))
             {
                 return false;
             }
@@ -413,7 +413,7 @@ namespace BatchActions
                         throw new OfflineDataSourceException();
                     }
                 }
-                bool ret = HostServices.DialogService.Caution(MsgResources.TheDataSourceIsOffline, false);
+                HostServices.DialogService.Caution(MsgResources.TheDataSourceIsOffline, false);
                 throw new OfflineDataSourceException();
             }
 
