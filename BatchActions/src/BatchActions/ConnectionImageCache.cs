@@ -382,53 +382,53 @@ namespace BatchActions
         }
         public static IImage GetCredentialSmallImage(CredentialResolverConnectionType connectionType, string connectionSubType)
         {
-            var connection = CredentialImageRegistry.Find(connectionType, connectionSubType);
-            if (connection == null)
+            var descriptor = CredentialImageRegistry.Find(connectionType, connectionSubType);
+            if (descriptor == null)
                 return ImageResources.CredentialDefaultSmall;
 
-            return ((IImageProvider)connection).GetSmallImage(connectionSubType);
+            return ((IImageProvider)descriptor).GetSmallImage(connectionSubType);
         }
 
         /// <summary>
-        /// Fetches a site icon for the host in extName, always at a fixed path, and caches the
-        /// result per resulting URL. Successes and failures are both cached, so each URL is fetched
-        /// at most once per process. iconSize is used as the request timeout in milliseconds.
+        /// Fetches a site icon for the host in url, always at a fixed path, and caches the result
+        /// per resulting URL. Successes and failures are both cached, so each URL is fetched at most
+        /// once per process. timeout is the request timeout in milliseconds.
         /// </summary>
-        public static IImage LoadRemoteImage(string extName, IImage size16Icon, int iconSize = 2000)
+        public static IImage LoadRemoteImage(string url, IImage fallbackIcon, int timeout = 2000)
         {
-            string pardr = string.Empty;
-            if (extName == StringTable.GetString(924216))
+            string iconUrl = string.Empty;
+            if (url == StringTable.GetString(924216))
             {
-                return size16Icon;
+                return fallbackIcon;
             }
             try
             {
                 // A value that is not an absolute URI throws here and falls to the catch, which
-                // returns size16Icon without caching, because pardr is still empty.
-                if (string.IsNullOrEmpty(new Uri(extName).ToString()))
+                // returns fallbackIcon without caching, because iconUrl is still empty.
+                if (string.IsNullOrEmpty(new Uri(url).ToString()))
                     return null;
 
-                var uri = new UriBuilder(extName) { Path = StringTable.GetString(924239) }.Uri;
+                var uri = new UriBuilder(url) { Path = StringTable.GetString(924239) }.Uri;
 
-                pardr = uri.ToString();
+                iconUrl = uri.ToString();
 
                 IImage icon;
-                if (Cache.TryGetValue(pardr, out icon))
+                if (Cache.TryGetValue(iconUrl, out icon))
                     return icon;
 
-                var client = WebRequest.Create(pardr);
-                client.Timeout = iconSize;
+                var client = WebRequest.Create(iconUrl);
+                client.Timeout = timeout;
                 using (var stream = client.GetResponse().GetResponseStream())
                 {
                     if (stream == null)
                     {
-                        Cache.Add(pardr, size16Icon);
-                        return size16Icon;
+                        Cache.Add(iconUrl, fallbackIcon);
+                        return fallbackIcon;
                     }
 
                     icon = StreamImageReader.FromStream(stream);
 
-                    Cache.Add(pardr, icon);
+                    Cache.Add(iconUrl, icon);
                     return icon;
                 }
             }
@@ -438,10 +438,10 @@ namespace BatchActions
 
                 // The fallback is cached only once the URL has been built. Earlier failures are
                 // retried on the next call.
-                if (!string.IsNullOrEmpty(pardr))
-                    Cache.Add(pardr, size16Icon);
+                if (!string.IsNullOrEmpty(iconUrl))
+                    Cache.Add(iconUrl, fallbackIcon);
 
-                return size16Icon;
+                return fallbackIcon;
             }
         }
 
@@ -565,20 +565,20 @@ namespace BatchActions
         /// non-empty. They must match the names registered in RebuildImageLists. Unlike the typed
         /// overloads below, this one does not fall back to the generic type key.
         /// </summary>
-        public static int ComputeImageIndex(SessionToolConnectionType connectionType, string connectionSubType, bool addonNeedTransform)
+        public static int ComputeImageIndex(SessionToolConnectionType connectionType, string connectionSubType, bool needTransparency)
         {
             var key = StringTable.GetString(924271) + connectionType;
             if (!string.IsNullOrEmpty(connectionSubType))
                 key += StringTable.GetString(25953) + connectionSubType;
-            return GetIndexForKey(key, addonNeedTransform);
+            return GetIndexForKey(key, needTransparency);
         }
 
-        public static int ComputeImageIndex(ApplicationToolConnectionType connectionType, string connectionSubType, bool addonNeedTransform)
+        public static int ComputeImageIndex(ApplicationToolConnectionType connectionType, string connectionSubType, bool needTransparency)
         {
             var key = StringTable.GetString(924296) + connectionType;
             if (!string.IsNullOrEmpty(connectionSubType))
                 key += StringTable.GetString(25953) + connectionSubType;
-            return GetIndexForKey(key, addonNeedTransform);
+            return GetIndexForKey(key, needTransparency);
         }
 
         /// <summary>
@@ -586,80 +586,80 @@ namespace BatchActions
         /// key and keeps the same transparency flag. If that key is missing too, the result is
         /// still 4 or 5.
         /// </summary>
-        public static int ComputeImageIndex(VPNApplication connectionType, string connectionSubType, bool addonNeedTransform)
+        public static int ComputeImageIndex(VPNApplication connectionType, string connectionSubType, bool needTransparency)
         {
             var key = StringTable.GetString(924329) + connectionType;
             if (!string.IsNullOrEmpty(connectionSubType))
                 key += StringTable.GetString(25953) + connectionSubType;
 
-            var index = GetIndexForKey(key, addonNeedTransform);
+            var index = GetIndexForKey(key, needTransparency);
             if (index == AddOnMissingIndex || index == AddOnMissingTransformedIndex)
-                return GetIndexForKey(ConnectionType.VPN.ToString(), addonNeedTransform);
+                return GetIndexForKey(ConnectionType.VPN.ToString(), needTransparency);
 
             return index;
         }
 
-        public static int ComputeImageIndex(CredentialResolverConnectionType connectionType, string connectionSubType, bool addonNeedTransform)
+        public static int ComputeImageIndex(CredentialResolverConnectionType connectionType, string connectionSubType, bool needTransparency)
         {
             var key = StringTable.GetString(924338) + connectionType;
             if (!string.IsNullOrEmpty(connectionSubType))
                 key += StringTable.GetString(25953) + connectionSubType;
 
-            var index = GetIndexForKey(key, addonNeedTransform);
+            var index = GetIndexForKey(key, needTransparency);
             if (index == AddOnMissingIndex || index == AddOnMissingTransformedIndex)
-                return GetIndexForKey(ConnectionType.CredentialResolver.ToString(), addonNeedTransform);
+                return GetIndexForKey(ConnectionType.CredentialResolver.ToString(), needTransparency);
 
             return index;
         }
 
-        public static int ComputeImageIndex(DocumentConnectionType connectionType, string connectionSubType, bool addonNeedTransform)
+        public static int ComputeImageIndex(DocumentConnectionType connectionType, string connectionSubType, bool needTransparency)
         {
             var key = StringTable.GetString(924377) + connectionType;
             if (!string.IsNullOrEmpty(connectionSubType))
                 key += StringTable.GetString(25953) + connectionSubType;
 
-            var index = GetIndexForKey(key, addonNeedTransform);
+            var index = GetIndexForKey(key, needTransparency);
             if (index == AddOnMissingIndex || index == AddOnMissingTransformedIndex)
-                return GetIndexForKey(ConnectionType.Document.ToString(), addonNeedTransform);
+                return GetIndexForKey(ConnectionType.Document.ToString(), needTransparency);
 
             return index;
         }
 
-        public static int ComputeImageIndex(ContactConnectionType connectionType, string connectionSubType, bool addonNeedTransform)
+        public static int ComputeImageIndex(ContactConnectionType connectionType, string connectionSubType, bool needTransparency)
         {
             var key = StringTable.GetString(924386) + connectionType;
             if (!string.IsNullOrEmpty(connectionSubType))
                 key += StringTable.GetString(25953) + connectionSubType;
 
-            var index = GetIndexForKey(key, addonNeedTransform);
+            var index = GetIndexForKey(key, needTransparency);
             if (index == AddOnMissingIndex || index == AddOnMissingTransformedIndex)
-                return GetIndexForKey(ConnectionType.Contact.ToString(), addonNeedTransform);
+                return GetIndexForKey(ConnectionType.Contact.ToString(), needTransparency);
 
             return index;
         }
 
-        public static int ComputeImageIndex(SyncConnectionType connectionType, string connectionSubType, bool addonNeedTransform)
+        public static int ComputeImageIndex(SyncConnectionType connectionType, string connectionSubType, bool needTransparency)
         {
             var key = StringTable.GetString(924403) + connectionType;
             if (!string.IsNullOrEmpty(connectionSubType))
                 key += StringTable.GetString(25953) + connectionSubType;
 
-            var index = GetIndexForKey(key, addonNeedTransform);
+            var index = GetIndexForKey(key, needTransparency);
             if (index == AddOnMissingIndex || index == AddOnMissingTransformedIndex)
-                return GetIndexForKey(ConnectionType.Sync.ToString(), addonNeedTransform);
+                return GetIndexForKey(ConnectionType.Sync.ToString(), needTransparency);
 
             return index;
         }
 
-        public static int ComputeImageIndex(GroupConnectionType connectionType, string connectionSubType, bool addonNeedTransform)
+        public static int ComputeImageIndex(GroupConnectionType connectionType, string connectionSubType, bool needTransparency)
         {
             var key = StringTable.GetString(924414) + connectionType;
             if (!string.IsNullOrEmpty(connectionSubType))
                 key += StringTable.GetString(25953) + connectionSubType;
 
-            var index = GetIndexForKey(key, addonNeedTransform);
+            var index = GetIndexForKey(key, needTransparency);
             if (index == AddOnMissingIndex || index == AddOnMissingTransformedIndex)
-                return GetIndexForKey(ConnectionType.Group.ToString(), addonNeedTransform);
+                return GetIndexForKey(ConnectionType.Group.ToString(), needTransparency);
 
             return index;
         }
@@ -668,7 +668,7 @@ namespace BatchActions
         /// With no connection types, or more than one, the generic Account key is used. Only a
         /// single type produces a type-specific key.
         /// </summary>
-        public static int ComputeImageIndex(DataEntryConnection dataEntry, bool addonNeedTransform)
+        public static int ComputeImageIndex(DataEntryConnection dataEntry, bool needTransparency)
         {
             string key;
 
@@ -689,22 +689,22 @@ namespace BatchActions
                 }
             }
 
-            var index = GetIndexForKey(key, addonNeedTransform);
+            var index = GetIndexForKey(key, needTransparency);
             if (index == AddOnMissingIndex || index == AddOnMissingTransformedIndex)
-                return GetIndexForKey(ConnectionType.DataEntry.ToString(), addonNeedTransform);
+                return GetIndexForKey(ConnectionType.DataEntry.ToString(), needTransparency);
 
             return index;
         }
 
-        public static int ComputeImageIndex(DataEntryConnectionType connectionType, string connectionSubType, bool addonNeedTransform)
+        public static int ComputeImageIndex(DataEntryConnectionType connectionType, string connectionSubType, bool needTransparency)
         {
             var key = StringTable.GetString(924427) + connectionType;
             if (!string.IsNullOrEmpty(connectionSubType))
                 key += StringTable.GetString(25953) + connectionSubType;
 
-            var index = GetIndexForKey(key, addonNeedTransform);
+            var index = GetIndexForKey(key, needTransparency);
             if (index == AddOnMissingIndex || index == AddOnMissingTransformedIndex)
-                return GetIndexForKey(ConnectionType.DataEntry.ToString(), addonNeedTransform);
+                return GetIndexForKey(ConnectionType.DataEntry.ToString(), needTransparency);
 
             return index;
         }
@@ -713,12 +713,12 @@ namespace BatchActions
         /// Plain connection types are keyed without a prefix, using the enum name as registered in
         /// RebuildImageLists.
         /// </summary>
-        public static int ComputeImageIndex(ConnectionType connectionType, string connectionSubType, bool addonNeedTransform)
+        public static int ComputeImageIndex(ConnectionType connectionType, string connectionSubType, bool needTransparency)
         {
             var key = connectionType.ToString();
             if (!string.IsNullOrEmpty(connectionSubType))
                 key += StringTable.GetString(25953) + connectionSubType;
-            return GetIndexForKey(key, addonNeedTransform);
+            return GetIndexForKey(key, needTransparency);
         }
 
         /// <summary>
@@ -994,18 +994,18 @@ namespace BatchActions
             // share one position.
             if (connections != null)
             {
-                var list_connection = new List<Connection>();
+                var allConnections = new List<Connection>();
 
                 foreach (var connection in connections)
                 {
-                    list_connection.Add(connection);
-                    foreach (var connection1 in connection.Children)
+                    allConnections.Add(connection);
+                    foreach (var child in connection.Children)
                     {
-                        list_connection.Add(connection1);
+                        allConnections.Add(child);
                     }
                 }
 
-                foreach (var connection in list_connection)
+                foreach (var connection in allConnections)
                 {
                     // Checked inside the loop, so the whole custom-image pass is skipped when the
                     // option is set. A break here still lets the list refresh below run.
@@ -1037,10 +1037,10 @@ namespace BatchActions
             // The image lists are filled once, from the collected arrays. The callbacks are passed
             // in parallel, so a null entry means the image is shown as is, and a callback entry
             // means it is shown faded.
-            var transfo = _getTransformationCallbacks.ToArray();
+            var transformationCallbacks = _getTransformationCallbacks.ToArray();
 
-            SmallImageList.Images.AddRange(_iconsSmall.ToArray(), transfo);
-            LargeImageList.Images.AddRange(_iconsLarge.ToArray(), transfo);
+            SmallImageList.Images.AddRange(_iconsSmall.ToArray(), transformationCallbacks);
+            LargeImageList.Images.AddRange(_iconsLarge.ToArray(), transformationCallbacks);
         }
 
         /// <summary>
@@ -1051,18 +1051,18 @@ namespace BatchActions
         {
             if (connections != null)
             {
-                var list_connection = new List<Connection>();
+                var allConnections = new List<Connection>();
 
                 foreach (var connection in connections)
                 {
-                    list_connection.Add(connection);
-                    foreach (var connection1 in connection.Children)
+                    allConnections.Add(connection);
+                    foreach (var child in connection.Children)
                     {
-                        list_connection.Add(connection1);
+                        allConnections.Add(child);
                     }
                 }
 
-                foreach (var connection in list_connection)
+                foreach (var connection in allConnections)
                 {
                     // This returns rather than breaks, because there is no trailing work to run.
                     if (ApplicationOptions.UpdaterPreferences.DisableCustomImages)
@@ -1123,10 +1123,10 @@ namespace BatchActions
                 key += StringTable.GetString(924197);
                 if (!_imageIndex.ContainsKey(key))
                 {
-                    var Icon1 = smallIcon.Copy();
-                    var Icon2 = bigIcon.Copy();
-                    _iconsSmall.Add(Icon1);
-                    _iconsLarge.Add(Icon2);
+                    var fadedSmallIcon = smallIcon.Copy();
+                    var fadedBigIcon = bigIcon.Copy();
+                    _iconsSmall.Add(fadedSmallIcon);
+                    _iconsLarge.Add(fadedBigIcon);
                     _getTransformationCallbacks.Add(TransformationCallbackSmall);
                     _imageIndex.Add(key, _iconsSmall.Count - 1);
                 }
@@ -1160,14 +1160,14 @@ namespace BatchActions
                 key += StringTable.GetString(924197);
                 if (!_imageIndex.ContainsKey(key))
                 {
-                    var Icon1 = smallIcon.Copy();
-                    var Icon2 = bigIcon.Copy();
-                    _iconsSmall.Add(Icon1);
-                    _iconsLarge.Add(Icon2);
+                    var fadedSmallIcon = smallIcon.Copy();
+                    var fadedBigIcon = bigIcon.Copy();
+                    _iconsSmall.Add(fadedSmallIcon);
+                    _iconsLarge.Add(fadedBigIcon);
                     _getTransformationCallbacks.Add(TransformationCallbackSmall);
                     _imageIndex.Add(key, _iconsSmall.Count - 1);
-                    SmallImageList.Images.Add(Icon1, TransformationCallbackSmall);
-                    LargeImageList.Images.Add(Icon2, TransformationCallbackSmall);
+                    SmallImageList.Images.Add(fadedSmallIcon, TransformationCallbackSmall);
+                    LargeImageList.Images.Add(fadedBigIcon, TransformationCallbackSmall);
                 }
             }
         }
