@@ -159,7 +159,7 @@ namespace BatchActions
             return string.Join(" AND ", conditions.Select(c => "(" + c.Trim('{', '}') + ")"));
         }
 
-        protected void PerfomCommandOrderBy(IDbCommand command)
+        protected void PerformCommandOrderBy(IDbCommand command)
         {
             if (command.CommandText.IndexOf("ORDER BY", StringComparison.OrdinalIgnoreCase) < 0)
             {

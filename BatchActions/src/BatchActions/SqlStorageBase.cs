@@ -47,7 +47,7 @@ namespace BatchActions
 
             cmd.CommandText = searchCmd;
 
-            PerfomCommandOrderBy(cmd);
+            PerformCommandOrderBy(cmd);
 
             return cmd;
         }
@@ -76,7 +76,7 @@ namespace BatchActions
 
             cmd.CommandText = cmd.CommandText.Replace("%SQLTABLEPREFIX%", SQLTablePrefix);
 
-            PerfomCommandOrderBy(cmd);
+            PerformCommandOrderBy(cmd);
 
             return cmd;
         }
@@ -84,24 +84,24 @@ namespace BatchActions
 
         #region Functions
 
-        private void AssignParentFolder(List<ConnectionNode> dataSources, List<Connection> connectionsReturned)
+        private void AssignParentFolder(List<ConnectionNode> nodes, List<Connection> connectionsReturned)
         {
-            var connections = ConnectionNode.GetConnectionByDataSource(this, dataSources);
+            var connections = ConnectionNode.GetConnectionByDataSource(this, nodes);
 
             //associate each node to the parent folder
             ConnectionFolder parent = Parent;
 
-            foreach (var dataSource in dataSources)
+            foreach (var node in nodes)
             {
-                ValidateIsNotDeleted(dataSource);
+                ValidateIsNotDeleted(node);
 
-                dataSource.Parent = parent;
+                node.Parent = parent;
 
-                if (IsTrash(dataSource))
+                if (IsTrash(node))
                 {
-                    if (dataSource.Connection != null)
+                    if (node.Connection != null)
                     {
-                        connectionsReturned.Add(dataSource.Connection);
+                        connectionsReturned.Add(node.Connection);
                     }
                 }
             }

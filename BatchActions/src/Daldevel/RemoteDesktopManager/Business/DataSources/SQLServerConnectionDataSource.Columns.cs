@@ -88,8 +88,8 @@ namespace Daldevel.RemoteDesktopManager.Business.DataSources
 
         private sealed class BinaryRecordReader
         {
-            public byte[] EncryptionKey;
-            public byte[] InitVector;
+            public byte[] OldKey;
+            public byte[] NewKey;
             public SQLServerConnectionDataSource Owner;
 
             /// <summary>
@@ -102,10 +102,10 @@ namespace Daldevel.RemoteDesktopManager.Business.DataSources
                 int idOrdinal = record.GetOrdinal(StringTable.GetString(32936));
                 int dataOrdinal = record.GetOrdinal(StringTable.GetString(989846));
                 Guid id = record.GetGuid(idOrdinal);
-                // The stored bytes are decrypted with EncryptionKey and encrypted again with
-                // InitVector. An empty or failed round trip is treated as an unusable row rather
-                // than written back.
-                byte[] data = CryptoUtils.Encrypt(CryptoUtils.Decrypt(record.GetValue(dataOrdinal) as byte[], this.EncryptionKey), this.InitVector);
+                // The stored bytes are decrypted with OldKey and encrypted again with NewKey. An
+                // empty or failed round trip is treated as an unusable row rather than written
+                // back.
+                byte[] data = CryptoUtils.Encrypt(CryptoUtils.Decrypt(record.GetValue(dataOrdinal) as byte[], this.OldKey), this.NewKey);
                 if (ArrayUtils.IsNullOrEmpty(data))
                 {
                     ErrorLogger.LogError(StringTable.GetString(989873) + id);
@@ -124,8 +124,8 @@ namespace Daldevel.RemoteDesktopManager.Business.DataSources
 
         private sealed class TokenInfoRecordReader
         {
-            public byte[] EncryptionKey;
-            public byte[] InitVector;
+            public byte[] OldKey;
+            public byte[] NewKey;
             public SQLServerConnectionDataSource Owner;
 
             /// <summary>
@@ -153,7 +153,7 @@ namespace Daldevel.RemoteDesktopManager.Business.DataSources
                 // encrypted again and converted back to hex before the object is serialized again.
                 // Only this field changes; the rest of the token object is written back as loaded.
                 // An empty or failed round trip skips the row like an unloadable token.
-                byte[] sessionKey = CryptoUtils.Encrypt(CryptoUtils.Decrypt(StringUtils.HexStringToByteArray(tokenInfo.SafeSessionKey), this.EncryptionKey), this.InitVector);
+                byte[] sessionKey = CryptoUtils.Encrypt(CryptoUtils.Decrypt(StringUtils.HexStringToByteArray(tokenInfo.SafeSessionKey), this.OldKey), this.NewKey);
                 if (ArrayUtils.IsNullOrEmpty(sessionKey))
                 {
                     ErrorLogger.LogError(StringTable.GetString(990231) + name);
@@ -173,8 +173,8 @@ namespace Daldevel.RemoteDesktopManager.Business.DataSources
         private sealed class EncryptedStringRecordReader
         {
             public SQLServerConnectionDataSource Owner;
-            public string EncryptionKey;
-            public string InitVector;
+            public string OldKey;
+            public string NewKey;
 
             /// <summary>
             /// Re-encrypts two string columns of one row. This always returns true, so a row is
@@ -210,8 +210,8 @@ namespace Daldevel.RemoteDesktopManager.Business.DataSources
 
                 // Null and empty strings are not passed to ReencryptString and become a null
                 // parameter. An empty column therefore ends up stored as null after the update.
-                string reencryptedFirst = !string.IsNullOrEmpty(first) ? this.Owner.ReencryptString(first, this.EncryptionKey, this.InitVector) : null;
-                string reencryptedSecond = !string.IsNullOrEmpty(second) ? this.Owner.ReencryptString(second, this.EncryptionKey, this.InitVector) : null;
+                string reencryptedFirst = !string.IsNullOrEmpty(first) ? this.Owner.ReencryptString(first, this.OldKey, this.NewKey) : null;
+                string reencryptedSecond = !string.IsNullOrEmpty(second) ? this.Owner.ReencryptString(second, this.OldKey, this.NewKey) : null;
                 // The id parameter uses the same name format as the binary reader, so the id
                 // placeholder is shared across these statement templates for a given index.
                 parameters.Add(this.Owner.CreateParameter(string.Format(StringTable.GetString(990021), index), id));
@@ -225,8 +225,8 @@ namespace Daldevel.RemoteDesktopManager.Business.DataSources
         private sealed class SingleStringRecordReader
         {
             public SQLServerConnectionDataSource Owner;
-            public string EncryptionKey;
-            public string InitVector;
+            public string OldKey;
+            public string NewKey;
 
             /// <summary>
             /// Single-column variant of ReadEncryptedStrings. It reads the same first column and
@@ -247,7 +247,7 @@ namespace Daldevel.RemoteDesktopManager.Business.DataSources
                     value = null;
                 }
 
-                string reencrypted = !string.IsNullOrEmpty(value) ? this.Owner.ReencryptString(value, this.EncryptionKey, this.InitVector) : null;
+                string reencrypted = !string.IsNullOrEmpty(value) ? this.Owner.ReencryptString(value, this.OldKey, this.NewKey) : null;
                 parameters.Add(this.Owner.CreateParameter(string.Format(StringTable.GetString(990021), index), id));
                 parameters.Add(this.Owner.CreateParameter(string.Format(StringTable.GetString(990778), index), reencrypted));
                 sql.AppendLine(string.Format(StringTable.GetString(991450), index));
