@@ -285,9 +285,9 @@ namespace Daldevel.VMware
         /// Returns the server task reference at once without waiting; pass it to UntilTaskComplete
         /// to act after the power change.
         /// </summary>
-        public VimApi.ManagedObjectReference PowerOffVM(VMwareResult virtualMachines)
+        public VimApi.ManagedObjectReference PowerOffVM(VMwareResult virtualMachine)
         {
-            VimApi.ManagedObjectReference virtualMachineRef = new VimApi.ManagedObjectReference { type = "VirtualMachine", Value = virtualMachines.Id };
+            VimApi.ManagedObjectReference virtualMachineRef = new VimApi.ManagedObjectReference { type = "VirtualMachine", Value = virtualMachine.Id };
             VimApi.ManagedObjectReference task = null;
 
             lock (this.serviceLock)

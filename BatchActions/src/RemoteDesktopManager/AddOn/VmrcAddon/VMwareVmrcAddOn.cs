@@ -233,16 +233,16 @@ namespace RemoteDesktopManager.AddOn.VmrcAddon
                             configuration.VMid = vmId;
                         }
 
-                        VMwareCallResult result1 = CallVMRCWithId(configuration);
+                        VMwareCallResult idResult = CallVMRCWithId(configuration);
 
-                        if (result1 != null)
+                        if (idResult != null)
                         {
-                            if (!result1.Success)
+                            if (!idResult.Success)
                             {
                                 HostServices.DialogService.Invokable(() =>
                                 {
-                                    HostServices.DialogService.ShowMessage(result1.Error.Message, false);
-                                    HostServices.ErrorPresenter.ShowDetailed(result1.Error);
+                                    HostServices.DialogService.ShowMessage(idResult.Error.Message, false);
+                                    HostServices.ErrorPresenter.ShowDetailed(idResult.Error);
                                 });
                             }
                         }
