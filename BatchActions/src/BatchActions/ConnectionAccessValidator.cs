@@ -95,18 +95,18 @@ namespace BatchActions
                 }
             }
 
-            ConnectionStateInformationDetail dtconn = DataSourceCache.CurrentDataSource.State.GetConnectionState(connection.ID.ToString(), true);
+            ConnectionStateInformationDetail connectionState = DataSourceCache.CurrentDataSource.State.GetConnectionState(connection.ID.ToString(), true);
 
-            if (CheckOutRules.IsCheckedOutByAnySession(dtconn))
+            if (CheckOutRules.IsCheckedOutByAnySession(connectionState))
             {
                 HostServices.DialogService.ShowMessageBox(string.Format(MsgResources.TheSessionXIsCurrentlyCheckedOutByY,
-                    NameFormatter.GetMenuItemName(connection.Name, connection, 0, true), dtconn.CreationLoggedUserName), false);
+                    NameFormatter.GetMenuItemName(connection.Name, connection, 0, true), connectionState.CreationLoggedUserName), false);
                 return false;
             }
 
             // Reaching here means any non-null state was not a check-out by any session; only when
             // no state exists at all are the "requires a check-out" rules applied.
-            if (dtconn == null)
+            if (connectionState == null)
             {
                 if (connectionCredential != null)
                 {

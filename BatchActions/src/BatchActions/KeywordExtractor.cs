@@ -78,7 +78,7 @@ namespace BatchActions
             // spelling and is marked false.
             foreach (var tag in connectionTagsForTagsToDisplay)
             {
-                ((Collection<KeywordTag>)connectionTagsForTags).Add(new KeywordTag(tag, tags.Contains(tag)));
+                connectionTagsForTags.Add(new KeywordTag(tag, tags.Contains(tag)));
             }
 
           

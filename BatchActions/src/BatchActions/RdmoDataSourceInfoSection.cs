@@ -86,19 +86,19 @@ namespace BatchActions
             ReportWriter.AddItem(info, UIResources.lblOfflineMode, EnumText.ToString<OfflineMode>(offlineMode), DisplayFormats.GetGroupPolicyImageInfo(DataSourceLookup.GetRootGroup(base.Parent)), policyFilePath, null);
 
             {
-                string p = StringUtils.Indent(UIResources.mnuGroupPolicy + ">>");
-                ReportWriter.AddItem(info, p + UIResources.lblGroupPolicySettings, p + EnumText.ToString<OfflineMode>(GroupPolicies.Policy.OfflineMode), null, null, null);
-                ReportWriter.AddItem(info, p + UIResources.lblDataSourceSettings, p + EnumText.ToString<OfflineMode>(DataSourceCache.DataSourceSettings.OfflineMode), null, null, null);
-                ReportWriter.AddItem(info, p + UIResources.lblUserSettings, p + EnumText.ToString<OfflineMode>(SecuritySettings.CustomSecurity.OfflineMode), null, null, null);
+                string prefix = StringUtils.Indent(UIResources.mnuGroupPolicy + ">>");
+                ReportWriter.AddItem(info, prefix + UIResources.lblGroupPolicySettings, prefix + EnumText.ToString<OfflineMode>(GroupPolicies.Policy.OfflineMode), null, null, null);
+                ReportWriter.AddItem(info, prefix + UIResources.lblDataSourceSettings, prefix + EnumText.ToString<OfflineMode>(DataSourceCache.DataSourceSettings.OfflineMode), null, null, null);
+                ReportWriter.AddItem(info, prefix + UIResources.lblUserSettings, prefix + EnumText.ToString<OfflineMode>(SecuritySettings.CustomSecurity.OfflineMode), null, null, null);
                 // In Cached or Disabled offline mode the data source row shows the session caching
                 // type; in any other mode it shows the offline mode itself.
                 if (base.Parent.OfflineMode == OfflineMode.Cached || base.Parent.OfflineMode == OfflineMode.Disabled)
                 {
-                    ReportWriter.AddItem(info, p + UIResources.lblDataSourceConfig, p + EnumText.ToString<SessionCachingType>(base.Parent.SessionCaching), null, null, null);
+                    ReportWriter.AddItem(info, prefix + UIResources.lblDataSourceConfig, prefix + EnumText.ToString<SessionCachingType>(base.Parent.SessionCaching), null, null, null);
                 }
                 else
                 {
-                    ReportWriter.AddItem(info, p + UIResources.lblDataSourceConfig, p + EnumText.ToString<OfflineMode>(base.Parent.OfflineMode), null, null, null);
+                    ReportWriter.AddItem(info, prefix + UIResources.lblDataSourceConfig, prefix + EnumText.ToString<OfflineMode>(base.Parent.OfflineMode), null, null, null);
                 }
             }
 

@@ -62,19 +62,19 @@ namespace BatchActions
             ReportWriter.AddItem(info, UIResources.lblOfflineMode, EnumText.ToString<OfflineMode>(offlineMode), DisplayFormats.GetGroupPolicyImageInfo(DataSourceLookup.GetRootGroup(base.Parent)), policyFilePath, null);
 
             {
-                string p = StringUtils.Indent(UIResources.mnuGroupPolicy + ">>");
-                ReportWriter.AddItem(info, p + UIResources.lblGroupPolicySettings, p + EnumText.ToString<OfflineMode>(GroupPolicies.Policy.OfflineMode), null, null, null);
-                ReportWriter.AddItem(info, p + UIResources.lblDataSourceSettings, p + EnumText.ToString<OfflineMode>(DataSourceCache.DataSourceSettings.OfflineMode), null, null, null);
-                ReportWriter.AddItem(info, p + UIResources.lblUserSettings, p + EnumText.ToString<OfflineMode>(SecuritySettings.CustomSecurity.OfflineMode), null, null, null);
+                string prefix = StringUtils.Indent(UIResources.mnuGroupPolicy + ">>");
+                ReportWriter.AddItem(info, prefix + UIResources.lblGroupPolicySettings, prefix + EnumText.ToString<OfflineMode>(GroupPolicies.Policy.OfflineMode), null, null, null);
+                ReportWriter.AddItem(info, prefix + UIResources.lblDataSourceSettings, prefix + EnumText.ToString<OfflineMode>(DataSourceCache.DataSourceSettings.OfflineMode), null, null, null);
+                ReportWriter.AddItem(info, prefix + UIResources.lblUserSettings, prefix + EnumText.ToString<OfflineMode>(SecuritySettings.CustomSecurity.OfflineMode), null, null, null);
                 // The data source row follows the same rule as the online report: caching type
                 // when Cached or Disabled, otherwise the offline mode.
                 if (base.Parent.OfflineMode == OfflineMode.Cached || base.Parent.OfflineMode == OfflineMode.Disabled)
                 {
-                    ReportWriter.AddItem(info, p + UIResources.lblDataSourceConfig, p + EnumText.ToString<SessionCachingType>(base.Parent.SessionCaching), null, null, null);
+                    ReportWriter.AddItem(info, prefix + UIResources.lblDataSourceConfig, prefix + EnumText.ToString<SessionCachingType>(base.Parent.SessionCaching), null, null, null);
                 }
                 else
                 {
-                    ReportWriter.AddItem(info, p + UIResources.lblDataSourceConfig, p + EnumText.ToString<OfflineMode>(base.Parent.OfflineMode), null, null, null);
+                    ReportWriter.AddItem(info, prefix + UIResources.lblDataSourceConfig, prefix + EnumText.ToString<OfflineMode>(base.Parent.OfflineMode), null, null, null);
                 }
                 string repository;
                 // The repository shows as offline-disabled only when one is present and it
@@ -87,7 +87,7 @@ namespace BatchActions
                 {
                     repository = UIResources.lblAllowOffline;
                 }
-                ReportWriter.AddItem(info, p + UIResources.lblRepository, p + repository, null, null, null);
+                ReportWriter.AddItem(info, prefix + UIResources.lblRepository, prefix + repository, null, null, null);
                 // This row has no group-policy prefix and always shows the LocalDB label, whatever
                 // the current repository is.
                 ReportWriter.AddItem(info, UIResources.lblRepository, RepositoryLabels.LocalDB, null, null, null);

@@ -19,14 +19,14 @@ namespace BatchActions
         /// Guard against re-entry while a check is running; it is a plain flag with no thread
         /// synchronisation.
         /// </summary>
-        private static bool _lock = false;
+        private static bool _isChecking = false;
 
         public static void CheckForUpdatesOnce()
         {
-            if (_lock)
+            if (_isChecking)
                 return;
 
-            _lock = true;
+            _isChecking = true;
             try
             {
                 _CheckForUpdates();
@@ -34,7 +34,7 @@ namespace BatchActions
             finally
             {
                 // Cleared in finally so a throwing check cannot leave later checks blocked.
-                _lock = false;
+                _isChecking = false;
             }
         }
 
@@ -119,9 +119,7 @@ namespace BatchActions
 
                             var serializer = XmlSerializerFactory.GetSerializer(typeof(Appcast), null);
 
-                            var inner = xmlReader.ReadSubtree();
-
-                            var result = serializer.Deserialize(inner) as Appcast;
+                            var result = serializer.Deserialize(xmlReader.ReadSubtree()) as Appcast;
                             var version = new Version(HostServices.AppInfo.PushedVersion);
 
                             // Only posts strictly newer than the pushed version count, so a feed

@@ -68,7 +68,7 @@ namespace BatchActions
             catch (Exception e)
             {
                 ErrorLogger.AddManagedExceptionIfNotLoaded(e);
-                var x = HostServices.DialogService.Show(MsgResources.UnableToOpenTheUrl + url, false);
+                HostServices.DialogService.Show(MsgResources.UnableToOpenTheUrl + url, false);
             }
         }
     }
