@@ -165,7 +165,7 @@ namespace BatchActions
             if (descriptor == null)
                 return ImageResources.ContactDefaultLarge;
 
-            return ((IImageProvider)descriptor).GetLargeImage(connectionSubType);
+            return descriptor.GetLargeImage(connectionSubType);
         }
 
         public static IImage GetDataEntryLargeImage(DataEntryConnectionType connectionType, string connectionSubType)
@@ -174,7 +174,7 @@ namespace BatchActions
             if (descriptor == null)
                 return ImageResources.DataEntryAccountLarge;
 
-            return ((IImageProvider)descriptor).GetLargeImage(connectionSubType);
+            return descriptor.GetLargeImage(connectionSubType);
         }
 
         /// <summary>
@@ -204,7 +204,7 @@ namespace BatchActions
                 return ImageResources.DashboardSessionLarge;
             }
 
-            return ((IImageProvider)descriptor).GetLargeImage(connectionSubType);
+            return descriptor.GetLargeImage(connectionSubType);
         }
 
         public static IImage GetSessionToolLargeImage(SessionToolConnectionType connectionType, string connectionSubType)
@@ -214,7 +214,7 @@ namespace BatchActions
             if (sessionTool == null)
                 return ImageResources.MacroScriptSessionToolLarge;
 
-            return ((IImageProvider)sessionTool).GetLargeImage(connectionSubType);
+            return sessionTool.GetLargeImage(connectionSubType);
         }
 
         public static IImage GetApplicationToolLargeImage(ApplicationToolConnectionType connectionType, string connectionSubType)
@@ -239,7 +239,7 @@ namespace BatchActions
             if (descriptor == null)
                 return ImageResources.DataEntryAccountLarge;
 
-            return ((IImageProvider)descriptor).DefaultLargeImage;
+            return descriptor.DefaultLargeImage;
         }
 
         public static IImage GetCredentialLargeImage(CredentialResolverConnectionType connectionType, string connectionSubType)
@@ -248,7 +248,7 @@ namespace BatchActions
             if (descriptor == null)
                 return ImageResources.CredentialDefaultLarge;
 
-            return ((IImageProvider)descriptor).GetLargeImage(connectionSubType);
+            return descriptor.GetLargeImage(connectionSubType);
         }
 
         public static IImage GetDocumentLargeImage(DocumentConnectionType connectionType, string connectionSubType)
@@ -257,7 +257,7 @@ namespace BatchActions
             if (descriptor == null)
                 return ImageResources.DocumentDefaultLarge;
 
-            return ((IImageProvider)descriptor).GetLargeImage(connectionSubType);
+            return descriptor.GetLargeImage(connectionSubType);
         }
 
         public static IImage GetGroupLargeImage(GroupConnectionType connectionType, string connectionSubType)
@@ -266,12 +266,12 @@ namespace BatchActions
             if (descriptor == null)
                 return Daldevel.RemoteDesktopManager.Properties.Resources.GroupLarge;
 
-            return ((IImageProvider)descriptor).GetLargeImage(connectionSubType);
+            return descriptor.GetLargeImage(connectionSubType);
         }
 
         public static IImage GetVpnLargeImage(VPNApplication connectionType, string connectionSubType)
         {
-            var application = ((ImageRegistry<VPNApplication, VpnApplicationEntry>)HostServices.VpnApplications).Find(connectionType, connectionSubType);
+            var application = HostServices.VpnApplications.Find(connectionType, connectionSubType);
 
             if (application == null)
                 return ImageResources.VPNCustomLarge;
@@ -281,7 +281,7 @@ namespace BatchActions
 
         public static IImage GetVpnSmallImage(VPNApplication connectionType, string connectionSubType)
         {
-            var application = ((ImageRegistry<VPNApplication, VpnApplicationEntry>)HostServices.VpnApplications).Find(connectionType, connectionSubType);
+            var application = HostServices.VpnApplications.Find(connectionType, connectionSubType);
 
             if (application == null)
                 return ImageResources.VPNCustomSmall;
@@ -295,7 +295,7 @@ namespace BatchActions
             if (descriptor == null)
                 return ImageResources.ContactDefaultSmall;
 
-            return ((IImageProvider)descriptor).GetSmallImage(connectionSubType);
+            return descriptor.GetSmallImage(connectionSubType);
         }
 
         public static IImage GetDocumentSmallImage(DocumentConnectionType connectionType, string connectionSubType)
@@ -304,7 +304,7 @@ namespace BatchActions
             if (descriptor == null)
                 return ImageResources.DocumentDefaultSmall;
 
-            return ((IImageProvider)descriptor).GetSmallImage(connectionSubType);
+            return descriptor.GetSmallImage(connectionSubType);
         }
 
         public static IImage GetGroupSmallImage(GroupConnectionType connectionType, string connectionSubType)
@@ -313,7 +313,7 @@ namespace BatchActions
             if (descriptor == null)
                 return Daldevel.RemoteDesktopManager.Properties.Resources.GroupSmall;
 
-            return ((IImageProvider)descriptor).GetSmallImage(connectionSubType);
+            return descriptor.GetSmallImage(connectionSubType);
         }
         public static IImage GetDataEntrySmallImage(DataEntryConnectionType connectionType, string connectionSubType)
         {
@@ -321,7 +321,7 @@ namespace BatchActions
             if (descriptor == null)
                 return ImageResources.DataEntryAccountSmall;
 
-            return ((IImageProvider)descriptor).GetSmallImage(connectionSubType);
+            return descriptor.GetSmallImage(connectionSubType);
         }
         public static IImage GetDataEntryConnectionSmallImage(DataEntryConnection dataEntry)
         {
@@ -336,7 +336,7 @@ namespace BatchActions
             if (descriptor == null)
                 return Daldevel.RemoteDesktopManager.Properties.Resources.DataEntrySmall;
 
-            return ((IImageProvider)descriptor).DefaultSmallImage;
+            return descriptor.DefaultSmallImage;
         }
         /// <summary>
         /// Mirrors GetConnectionLargeImage for the small size, with the same Guid requirement on
@@ -366,7 +366,7 @@ namespace BatchActions
                 return ImageResources.DashboardSessionSmall;
             }
 
-            return ((IImageProvider)descriptor).GetSmallImage(connectionSubType);
+            return descriptor.GetSmallImage(connectionSubType);
         }
         public static IImage GetSessionToolSmallImage(SessionToolConnectionType connectionType, string connectionSubType)
         {
@@ -374,7 +374,7 @@ namespace BatchActions
             if (tool == null)
                 return ImageResources.MacroScriptSessionToolSmall;
 
-            return ((IImageProvider)tool).GetSmallImage(connectionSubType);
+            return tool.GetSmallImage(connectionSubType);
         }
         public static IImage GetApplicationToolSmallImage(ApplicationToolConnectionType connectionType, string connectionSubType)
         {
@@ -386,7 +386,7 @@ namespace BatchActions
             if (descriptor == null)
                 return ImageResources.CredentialDefaultSmall;
 
-            return ((IImageProvider)descriptor).GetSmallImage(connectionSubType);
+            return descriptor.GetSmallImage(connectionSubType);
         }
 
         /// <summary>
@@ -903,7 +903,7 @@ namespace BatchActions
 
             foreach (var item in collectionConnectionImages)
             {
-                if (((IImageProvider)item).GetSmallImage(key) == image)
+                if (item.GetSmallImage(key) == image)
                     return true;
             }
 
@@ -932,22 +932,22 @@ namespace BatchActions
             foreach (var item in _connectionTypes.ObjectsCollection)
             {
                 var name = item.ConnectionType.ToString();
-                AddImage(((IImageProvider)item).GetSmallImage(null), ((IImageProvider)item).GetLargeImage(null), name, true);
-                AddSubTypeImages(name, item, ((IImageProvider)item).AllowedSubTypes);
+                AddImage(item.GetSmallImage(null), item.GetLargeImage(null), name, true);
+                AddSubTypeImages(name, item, item.AllowedSubTypes);
             }
 
             foreach (var item in SessionToolImageRegistry.ObjectsCollection)
             {
                 var name = StringTable.GetString(924271) + item.EntryType;
-                AddImage(((IImageProvider)item).GetSmallImage(null), ((IImageProvider)item).GetLargeImage(null), name, true);
-                AddSubTypeImages(name, item, ((IImageProvider)item).AllowedSubTypes);
+                AddImage(item.GetSmallImage(null), item.GetLargeImage(null), name, true);
+                AddSubTypeImages(name, item, item.AllowedSubTypes);
             }
 
             foreach (var item in CredentialImageRegistry.ObjectsCollection)
             {
                 var name = StringTable.GetString(924338) + item.EntryType;
-                AddImage(((IImageProvider)item).GetSmallImage(null), ((IImageProvider)item).GetLargeImage(null), name, true);
-                AddSubTypeImages(name, item, ((IImageProvider)item).AllowedSubTypes);
+                AddImage(item.GetSmallImage(null), item.GetLargeImage(null), name, true);
+                AddSubTypeImages(name, item, item.AllowedSubTypes);
             }
 
             // VPN entries carry their subtype directly and get no per-subtype expansion. The
@@ -964,29 +964,29 @@ namespace BatchActions
             foreach (var item in _dataEntryTypeDescriptors.ObjectsCollection)
             {
                 var name = StringTable.GetString(924427) + item.ConnectionType;
-                AddImage(((IImageProvider)item).GetSmallImage(null), ((IImageProvider)item).GetLargeImage(null), name, true);
-                AddSubTypeImages(name, item, ((IImageProvider)item).AllowedSubTypes);
+                AddImage(item.GetSmallImage(null), item.GetLargeImage(null), name, true);
+                AddSubTypeImages(name, item, item.AllowedSubTypes);
             }
 
             foreach (var item in _groupTypes.ObjectsCollection)
             {
                 var name = StringTable.GetString(924414) + item.EntryType;
-                AddImage(((IImageProvider)item).GetSmallImage(null), ((IImageProvider)item).GetLargeImage(null), name, true);
-                AddSubTypeImages(name, item, ((IImageProvider)item).AllowedSubTypes);
+                AddImage(item.GetSmallImage(null), item.GetLargeImage(null), name, true);
+                AddSubTypeImages(name, item, item.AllowedSubTypes);
             }
 
             foreach (var item in DocumentImageRegistry.ObjectsCollection)
             {
                 var name = StringTable.GetString(924377) + item.EntryType;
-                AddImage(((IImageProvider)item).GetSmallImage(null), ((IImageProvider)item).GetLargeImage(null), name, true);
-                AddSubTypeImages(name, item, ((IImageProvider)item).AllowedSubTypes);
+                AddImage(item.GetSmallImage(null), item.GetLargeImage(null), name, true);
+                AddSubTypeImages(name, item, item.AllowedSubTypes);
             }
 
             foreach (var item in ContactImageRegistry.ObjectsCollection)
             {
                 var name = StringTable.GetString(924386) + item.EntryType;
-                AddImage(((IImageProvider)item).GetSmallImage(null), ((IImageProvider)item).GetLargeImage(null), name, true);
-                AddSubTypeImages(name, item, ((IImageProvider)item).AllowedSubTypes);
+                AddImage(item.GetSmallImage(null), item.GetLargeImage(null), name, true);
+                AddSubTypeImages(name, item, item.AllowedSubTypes);
             }
 
             // Only the top level and the direct children are gathered. Deeper descendants are not
