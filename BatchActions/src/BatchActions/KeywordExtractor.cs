@@ -21,14 +21,14 @@ namespace BatchActions
                 .Select(t => t.Value.Replace("#", string.Empty))
                 .ToArray();
 
-            var connectionTagsForTags = new List<KeywordTag>();
+            var keywordTags = new List<KeywordTag>();
 
             foreach (var tag in tagsArray)
             {
-                connectionTagsForTags.Add(new KeywordTag(tag, true));
+                keywordTags.Add(new KeywordTag(tag, true));
             }
 
-            return connectionTagsForTags.ToArray();
+            return keywordTags.ToArray();
         }
 
         /// <summary>
@@ -42,47 +42,47 @@ namespace BatchActions
                 .Select(t => t.Value.Replace("#", string.Empty))
                 .ToArray();
 
-            var connectionTagsForTagsToDisplay = new List<string>();
+            var tagNames = new List<string>();
 
-            var connectionTagsForTags = new TagCollection<KeywordTag>();
+            var keywordTags = new TagCollection<KeywordTag>();
 
             foreach (var conn in connections)
             {
                 if (conn == null)
                     continue;
 
-                string[] tagsConnection = Regex.Matches(conn.MetaInformation.Keywords, @"#[\w-]*")
+                string[] connectionTags = Regex.Matches(conn.MetaInformation.Keywords, @"#[\w-]*")
                     .Cast<Match>()
                     .Select(t => t.Value.Replace("#", string.Empty))
                     .ToArray();
 
-                foreach (var tagGroup in tagsConnection)
+                foreach (var connectionTag in connectionTags)
                 {
-                    if (!connectionTagsForTagsToDisplay.Contains(tagGroup, System.StringComparer.InvariantCultureIgnoreCase))
+                    if (!tagNames.Contains(connectionTag, System.StringComparer.InvariantCultureIgnoreCase))
                     {
-                        connectionTagsForTagsToDisplay.Add(tagGroup);
+                        tagNames.Add(connectionTag);
                     }
                 }
             }
           
             foreach (var tag in tags)
             {
-                if (!connectionTagsForTagsToDisplay.Contains(tag, System.StringComparer.InvariantCultureIgnoreCase))
+                if (!tagNames.Contains(tag, System.StringComparer.InvariantCultureIgnoreCase))
                 {
-                    connectionTagsForTagsToDisplay.Add(tag);
+                    tagNames.Add(tag);
                 }
             }
 
             // A tag is marked true only if it appears in the given text; this test is
             // case-sensitive, so "Web" in the text and "web" in an entry keeps the entry's
             // spelling and is marked false.
-            foreach (var tag in connectionTagsForTagsToDisplay)
+            foreach (var tag in tagNames)
             {
-                connectionTagsForTags.Add(new KeywordTag(tag, tags.Contains(tag)));
+                keywordTags.Add(new KeywordTag(tag, tags.Contains(tag)));
             }
 
           
-            return connectionTagsForTags;
+            return keywordTags;
         }
     }
 }

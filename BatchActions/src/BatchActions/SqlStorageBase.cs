@@ -319,9 +319,9 @@ namespace BatchActions
 
             foreach (var item in searchParameters.Data)
             {
-                FilterContext logic = new FilterContext {SearchItem = item};
+                FilterContext filter = new FilterContext {SearchItem = item};
                 TypeFilter typeFilter = new TypeFilter();
-                SearchItemText advanceSearch = item.ExpressionOption;
+                SearchItemText expressionOption = item.ExpressionOption;
                 switch (item.SearchItemType)
                 {
                     case SearchItemType.ConnectionType:
@@ -331,10 +331,10 @@ namespace BatchActions
                         }
                         break;
                     case SearchItemType.DateModified:
-                        connectionsReturned = connectionsReturned.Where(logic.DateModified).ToList<Connection>();
+                        connectionsReturned = connectionsReturned.Where(filter.DateModified).ToList<Connection>();
                         break;
                     case SearchItemType.DateCreated:
-                        connectionsReturned = connectionsReturned.Where(logic.DateCreated).ToList<Connection>();
+                        connectionsReturned = connectionsReturned.Where(filter.DateCreated).ToList<Connection>();
                         break;
                     case SearchItemType.Name:
                         {
@@ -342,22 +342,22 @@ namespace BatchActions
                             {
                                 continue;
                             }
-                            switch (advanceSearch)
+                            switch (expressionOption)
                             {
                                 case SearchItemText.Exact:
-                                    connectionsReturned = connectionsReturned.Where(logic.NameExact).ToList<Connection>();
+                                    connectionsReturned = connectionsReturned.Where(filter.NameExact).ToList<Connection>();
                                     break;
 
                                 case SearchItemText.Starting:
-                                    connectionsReturned = connectionsReturned.Where(logic.NameStarting).ToList<Connection>();
+                                    connectionsReturned = connectionsReturned.Where(filter.NameStarting).ToList<Connection>();
                                     break;
 
                                 case SearchItemText.Ending:
-                                    connectionsReturned = connectionsReturned.Where(logic.NameEnding).ToList<Connection>();
+                                    connectionsReturned = connectionsReturned.Where(filter.NameEnding).ToList<Connection>();
                                     break;
 
                                 case SearchItemText.Regex:
-                                    connectionsReturned = connectionsReturned.Where(logic.NameRegex).ToList<Connection>();
+                                    connectionsReturned = connectionsReturned.Where(filter.NameRegex).ToList<Connection>();
                                     break;
 
                             }
@@ -369,22 +369,22 @@ namespace BatchActions
                             {
                                 continue;
                             }
-                            switch (advanceSearch)
+                            switch (expressionOption)
                             {
                                 case SearchItemText.Exact:
-                                    connectionsReturned = connectionsReturned.Where(logic.URLExact).ToList<Connection>();
+                                    connectionsReturned = connectionsReturned.Where(filter.URLExact).ToList<Connection>();
                                     break;
 
                                 case SearchItemText.Starting:
-                                    connectionsReturned = connectionsReturned.Where(logic.URLStarting).ToList<Connection>();
+                                    connectionsReturned = connectionsReturned.Where(filter.URLStarting).ToList<Connection>();
                                     break;
 
                                 case SearchItemText.Ending:
-                                    connectionsReturned = connectionsReturned.Where(logic.URLEnding).ToList<Connection>();
+                                    connectionsReturned = connectionsReturned.Where(filter.URLEnding).ToList<Connection>();
                                     break;
 
                                 case SearchItemText.Regex:
-                                    connectionsReturned = connectionsReturned.Where(logic.URLRegex).ToList<Connection>();
+                                    connectionsReturned = connectionsReturned.Where(filter.URLRegex).ToList<Connection>();
                                     break;
                             }
 
