@@ -99,7 +99,7 @@ namespace BatchActions
                 // the session check is skipped rather than given null settings.
                 if (dataSourceSettings != null)
                 {
-                    if (!SessionCleaner.Instance.Validate((ISecuredDataSource)p_dataSourceToLoad, dataSourceSettings.SecurityProviderSettings))
+                    if (!SessionCleaner.Instance.Validate(p_dataSourceToLoad, dataSourceSettings.SecurityProviderSettings))
                     {
                         ErrorLogger.Log(MsgResources.UnableToInitializeTheSecurityProvider + StringTable.GetString(47267) + SessionCleaner.Instance.ErrorMessage, DebugLevel.Error, false);
                         return;
