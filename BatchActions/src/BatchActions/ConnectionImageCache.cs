@@ -26,7 +26,7 @@ namespace BatchActions
         public static int CacheSlotSeven;
         public static int CacheSlotEight;
 
-        private static readonly List<Func<IImage, IImage>> _getTransformationCallbacks = new List<Func<IImage, IImage>>();
+        private static readonly List<Func<IImage, IImage>> _transformationCallbacks = new List<Func<IImage, IImage>>();
         private static readonly Dictionary<string, int> _imageIndex = new Dictionary<string, int>();
         private static readonly List<IImage> _iconsLarge = new List<IImage>();
         private static readonly List<IImage> _iconsSmall = new List<IImage>();
@@ -505,7 +505,7 @@ namespace BatchActions
         /// returned one of the two add-on-missing positions. Otherwise the position comes from the
         /// connection's type and subtype.
         /// </summary>
-        public static int ComputeImageIndex(Connection connection, bool isNeedToCreateTransParency = false)
+        public static int ComputeImageIndex(Connection connection, bool needTransparency = false)
         {
             if (connection == null)
                 return -1;
@@ -516,7 +516,7 @@ namespace BatchActions
                 {
                     // The faded variant is requested only for named images. Embedded images are
                     // registered without one.
-                    var index = GetIndexForKey(connection.ImageMD5, !connection.HasImage && isNeedToCreateTransParency);
+                    var index = GetIndexForKey(connection.ImageMD5, !connection.HasImage && needTransparency);
 
                     if (index != AddOnMissingIndex && index != AddOnMissingTransformedIndex)
                         return index;
@@ -526,37 +526,37 @@ namespace BatchActions
             switch (connection.ConnectionType)
             {
                 case ConnectionType.Group:
-                    return ComputeImageIndex(connection.GroupDetails.GroupType, connection.GroupDetails.ConnectionSubType, isNeedToCreateTransParency);
+                    return ComputeImageIndex(connection.GroupDetails.GroupType, connection.GroupDetails.ConnectionSubType, needTransparency);
 
                 case ConnectionType.Sync:
-                    return ComputeImageIndex(connection.Sync.SyncType, connection.Sync.ConnectionSubType, isNeedToCreateTransParency);
+                    return ComputeImageIndex(connection.Sync.SyncType, connection.Sync.ConnectionSubType, needTransparency);
 
                 case ConnectionType.Document:
-                    return ComputeImageIndex(connection.Document.DocumentType, connection.Document.ConnectionSubType, isNeedToCreateTransParency);
+                    return ComputeImageIndex(connection.Document.DocumentType, connection.Document.ConnectionSubType, needTransparency);
 
                 case ConnectionType.Contact:
-                    return ComputeImageIndex(connection.MetaInformation.ContactType, connection.MetaInformation.ConnectionSubType, isNeedToCreateTransParency);
+                    return ComputeImageIndex(connection.MetaInformation.ContactType, connection.MetaInformation.ConnectionSubType, needTransparency);
 
                 case ConnectionType.SessionTool:
-                    return ComputeImageIndex(connection.Tools.ConnectionType, connection.Tools.ConnectionSubType, isNeedToCreateTransParency);
+                    return ComputeImageIndex(connection.Tools.ConnectionType, connection.Tools.ConnectionSubType, needTransparency);
 
                 case ConnectionType.ApplicationTool:
-                    return ComputeImageIndex(connection.Tools.ApplicationToolConnectionType, connection.Tools.ConnectionSubType, isNeedToCreateTransParency);
+                    return ComputeImageIndex(connection.Tools.ApplicationToolConnectionType, connection.Tools.ConnectionSubType, needTransparency);
 
                 case ConnectionType.DataEntry:
-                    return ComputeImageIndex(connection.DataEntry, isNeedToCreateTransParency);
+                    return ComputeImageIndex(connection.DataEntry, needTransparency);
 
                 case ConnectionType.CredentialResolver:
-                    return ComputeImageIndex(connection.Credentials.CredentialType, connection.Credentials.ConnectionSubType, isNeedToCreateTransParency);
+                    return ComputeImageIndex(connection.Credentials.CredentialType, connection.Credentials.ConnectionSubType, needTransparency);
 
                 case ConnectionType.VPN:
-                    return ComputeImageIndex(connection.VPN.Application, connection.VPN.ApplicationSubType, isNeedToCreateTransParency);
+                    return ComputeImageIndex(connection.VPN.Application, connection.VPN.ApplicationSubType, needTransparency);
 
                 case ConnectionType.RemoteDesktopManagerAddOn:
-                    return GetAddOnImageIndex(connection.ConnectionSubType, isNeedToCreateTransParency);
+                    return GetAddOnImageIndex(connection.ConnectionSubType, needTransparency);
 
                 default:
-                    return ComputeImageIndex(connection.ConnectionType, connection.ConnectionSubType, isNeedToCreateTransParency);
+                    return ComputeImageIndex(connection.ConnectionType, connection.ConnectionSubType, needTransparency);
             }
         }
 
@@ -1037,7 +1037,7 @@ namespace BatchActions
             // The image lists are filled once, from the collected arrays. The callbacks are passed
             // in parallel, so a null entry means the image is shown as is, and a callback entry
             // means it is shown faded.
-            var transformationCallbacks = _getTransformationCallbacks.ToArray();
+            var transformationCallbacks = _transformationCallbacks.ToArray();
 
             SmallImageList.Images.AddRange(_iconsSmall.ToArray(), transformationCallbacks);
             LargeImageList.Images.AddRange(_iconsLarge.ToArray(), transformationCallbacks);
@@ -1094,12 +1094,12 @@ namespace BatchActions
 
         /// <summary>
         /// Registers a small/large pair under an upper-cased key and appends it at the same
-        /// position in _iconsSmall, _iconsLarge and _getTransformationCallbacks. Those three lists
+        /// position in _iconsSmall, _iconsLarge and _transformationCallbacks. Those three lists
         /// must stay the same length, because one index addresses all of them. The pair is skipped
         /// entirely if either image is null, so nothing is half-added. A duplicate key keeps the
         /// first pair and does not add another.
         /// </summary>
-        private static void AddImage(IImage smallIcon, IImage bigIcon, string key, bool isAddTransparancy = false)
+        private static void AddImage(IImage smallIcon, IImage bigIcon, string key, bool addTransparency = false)
         {
             if (smallIcon == null || bigIcon == null)
                 return;
@@ -1110,7 +1110,7 @@ namespace BatchActions
             {
                 _iconsSmall.Add(smallIcon);
                 _iconsLarge.Add(bigIcon);
-                _getTransformationCallbacks.Add(null);
+                _transformationCallbacks.Add(null);
                 _imageIndex.Add(key, _iconsSmall.Count - 1);
             }
 
@@ -1118,7 +1118,7 @@ namespace BatchActions
             // TransformationCallbackSmall recorded at its position. The copy keeps the transform
             // from touching the shared original. Each registration therefore takes two positions,
             // for example index n for the plain icon and n+1 for the faded one.
-            if (isAddTransparancy)
+            if (addTransparency)
             {
                 key += StringTable.GetString(924197);
                 if (!_imageIndex.ContainsKey(key))
@@ -1127,7 +1127,7 @@ namespace BatchActions
                     var fadedBigIcon = bigIcon.Copy();
                     _iconsSmall.Add(fadedSmallIcon);
                     _iconsLarge.Add(fadedBigIcon);
-                    _getTransformationCallbacks.Add(TransformationCallbackSmall);
+                    _transformationCallbacks.Add(TransformationCallbackSmall);
                     _imageIndex.Add(key, _iconsSmall.Count - 1);
                 }
             }
@@ -1139,7 +1139,7 @@ namespace BatchActions
         /// rebuild. An existing key returns before anything is added, including the faded variant,
         /// and like AddImage a pair with a null image is skipped.
         /// </summary>
-        private static void AddImageToLists(IImage smallIcon, IImage bigIcon, string key, bool isAddTransparancy = false)
+        private static void AddImageToLists(IImage smallIcon, IImage bigIcon, string key, bool addTransparency = false)
         {
             if (smallIcon == null || bigIcon == null)
                 return;
@@ -1150,12 +1150,12 @@ namespace BatchActions
 
             _iconsSmall.Add(smallIcon);
             _iconsLarge.Add(bigIcon);
-            _getTransformationCallbacks.Add(null);
+            _transformationCallbacks.Add(null);
             _imageIndex.Add(key, _iconsSmall.Count - 1);
             SmallImageList.Images.Add(smallIcon, null);
             LargeImageList.Images.Add(bigIcon, null);
 
-            if (isAddTransparancy)
+            if (addTransparency)
             {
                 key += StringTable.GetString(924197);
                 if (!_imageIndex.ContainsKey(key))
@@ -1164,7 +1164,7 @@ namespace BatchActions
                     var fadedBigIcon = bigIcon.Copy();
                     _iconsSmall.Add(fadedSmallIcon);
                     _iconsLarge.Add(fadedBigIcon);
-                    _getTransformationCallbacks.Add(TransformationCallbackSmall);
+                    _transformationCallbacks.Add(TransformationCallbackSmall);
                     _imageIndex.Add(key, _iconsSmall.Count - 1);
                     SmallImageList.Images.Add(fadedSmallIcon, TransformationCallbackSmall);
                     LargeImageList.Images.Add(fadedBigIcon, TransformationCallbackSmall);
@@ -1183,7 +1183,7 @@ namespace BatchActions
 
             _iconsSmall.Clear();
             _iconsLarge.Clear();
-            _getTransformationCallbacks.Clear();
+            _transformationCallbacks.Clear();
             _imageIndex.Clear();
         }
 
