@@ -166,14 +166,14 @@ namespace BatchActions
                         // yet. The result of the prompt is stored either way.
                         if (!CurrentDataSource.HasPromptedForMasterKey && CurrentDataSource.SupportMasterKey)
                         {
-                            SQLiteDataSource sDataSource = CurrentDataSource as SQLiteDataSource;
-                            if (sDataSource != null)
+                            SQLiteDataSource sqliteDataSource = CurrentDataSource as SQLiteDataSource;
+                            if (sqliteDataSource != null)
                             {
-                                if (StringUtils.IsNullOrEmpty(sDataSource.MasterKey))
+                                if (StringUtils.IsNullOrEmpty(sqliteDataSource.MasterKey))
                                 {
-                                    if (sDataSource.PromptForMasterKeyPassword)
+                                    if (sqliteDataSource.PromptForMasterKeyPassword)
                                     {
-                                        if (string.IsNullOrWhiteSpace(sDataSource.MasterKeyDecrypted))
+                                        if (string.IsNullOrWhiteSpace(sqliteDataSource.MasterKeyDecrypted))
                                         {
                                             ConnectionTypeSettings.CurrentDataSource.HasPromptedForMasterKey = HostServices.MasterKeyDialog.PromptMasterKey();
                                         }
@@ -181,7 +181,7 @@ namespace BatchActions
                                 }
                                 else
                                 {
-                                    sDataSource.MasterKeyDecrypted = StringUtils.FromSecureString(sDataSource.MasterKey);
+                                    sqliteDataSource.MasterKeyDecrypted = StringUtils.FromSecureString(sqliteDataSource.MasterKey);
                                     ConnectionTypeSettings.CurrentDataSource.HasPromptedForMasterKey = true;
                                 }
                             }
